@@ -13,7 +13,7 @@ public sealed record FileDownload(Guid RequestId, string Path) : SessionMsg;
 /// on its own with empty <c>Data</c> for a zero-byte file. A non-null <paramref name="Error"/> at
 /// any point aborts the transfer (the rest of this frame should be ignored).
 /// </summary>
-public sealed record FileChunk(Guid RequestId, ulong Offset, ulong Total, byte[] Data, bool Eof, string Error) : SessionMsg;
+public sealed record FileChunk(Guid RequestId, ulong Offset, ulong Total, byte[] Data, bool Eof, string? Error) : SessionMsg;
 
 /// <summary>
 /// Console → Host. Flow control — ship the next <c>FileChunk</c> only once this ack has arrived for
@@ -35,7 +35,7 @@ public sealed record FileUpload(Guid RequestId, string Path, ulong Offset, byte[
 /// <paramref name="Ok"/>==false as a failed upload — aborting the rest. <paramref name="Offset"/> is
 /// the same value the matching <c>FileUpload</c> carried.
 /// </summary>
-public sealed record FileUploadResult(Guid RequestId, ulong Offset, bool Ok, string Error) : SessionMsg;
+public sealed record FileUploadResult(Guid RequestId, ulong Offset, bool Ok, string? Error) : SessionMsg;
 
 /// <summary>
 /// Console → Host. Cancels the transfer identified by <paramref name="RequestId"/>.
@@ -51,7 +51,7 @@ public sealed record ClipboardGet() : SessionMsg;
 /// Host → Console. Answers a <c>ClipboardGet</c>; carries the Host's clipboard text, or <paramref name="Error"/> set
 /// if reading the clipboard failed. If the Host's clipboard has no text, <paramref name="Text"/> is an empty string.
 /// </summary>
-public sealed record ClipboardText(string Text, string Error) : SessionMsg;
+public sealed record ClipboardText(string Text, string? Error) : SessionMsg;
 
 /// <summary>
 /// Console → Host. Pushes text onto the Host PC's clipboard (no reply expected). Host writes

@@ -29,10 +29,10 @@ public sealed record InputEvent(
     InputKind Kind,
     int X,
     int Y,
-    int Button,
-    int Delta,
-    ushort VirtualKey,
-    bool KeyUp
+    int Button = 0,
+    int Delta = 0,
+    ushort VirtualKey = 0,
+    bool KeyUp = false
 ) : SessionMsg;
 
 public sealed record RunCommand(

@@ -39,10 +39,9 @@ namespace QuareDor.Console.Protocol
     public sealed record TunnelData(uint TunnelId, byte[] Data) : SessionMsg;
 
     /// <summary>
-    /// Unlike Target in TunnelOpen, Error is required and non-nullable, so every close must supply
-    /// some text.
+    /// A null Error is a normal close; text says why the tunnel could not be kept open.
     /// </summary>
-    public sealed record TunnelClose(uint TunnelId, string Error) : SessionMsg;
+    public sealed record TunnelClose(uint TunnelId, string? Error = null) : SessionMsg;
 
     /// <summary>Text to be typed on the controlled machine.</summary>
     public sealed record TypeText(string Text) : SessionMsg;

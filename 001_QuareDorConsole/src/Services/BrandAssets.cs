@@ -156,7 +156,7 @@ public static class BrandAssets
         // Rows are copied one at a time because the source stride (scaledW*4) differs from the
         // destination stride (size*4).
         for (uint y = 0; y < scaledH; y++)
-            Buffer.BlockCopy(raw, (int)(y * scaledW) * 4, pixels, (int)(((offsetY + y) * size) + offsetX) * 4, (int)scaledW * 4);
+            System.Buffer.BlockCopy(raw, (int)(y * scaledW) * 4, pixels, (int)(((offsetY + y) * size) + offsetX) * 4, (int)scaledW * 4);
 
         using var mem = new InMemoryRandomAccessStream();
         var enc = await BitmapEncoder.CreateAsync(BitmapEncoder.PngEncoderId, mem);

@@ -142,4 +142,20 @@ public sealed partial class LocalStore
         if (Recent.Count > RecentMax) Recent.RemoveRange(RecentMax, Recent.Count - RecentMax);
         Save();
     }
+
+    // Writes a temporary file and moves it over the store, so a crash mid-write leaves the old
+    // file whole; a write that fails keeps the in-memory lists and is retried by the next Save.
+    public void Save()
+    {
+        lock (SaveLock)
+        {
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(FilePath)!);
+                File.WriteAllText(FilePath + ".tmp", JsonSerializer.Serialize(this, Options));
+                File.Move(FilePath + ".tmp", FilePath, overwrite: true);
+            }
+            catch (Exception e) when (e is IOException or UnauthorizedAccessException) { }
+        }
+    }
 }
