@@ -68,9 +68,9 @@ public partial class MainViewModel : ObservableObject
         // Rows come from `VisibleAgents`, so the export follows the current filter and sort order;
         // the values must stay in the header's column order.
         foreach (var a in VisibleAgents)
-            sb.AppendLine(string.Join(',', gq(a.NameText), gq(a.MachineId), gq(a.StatusText), gq(a.Tenant),
-                gq(a.Tags is null ? "" : string.Join("; ", a.Tags)), gq(a.OsText), gq(a.Inventory?.User),
-                gq(a.DiskText), gq(a.LastSeenText), gq(a.AgentVersion), gq(a.LocalNote)));
+            sb.AppendLine(string.Join(',', CsvCell(a.NameText), CsvCell(a.MachineId), CsvCell(a.StatusText), CsvCell(a.Tenant),
+                CsvCell(a.Tags is null ? "" : string.Join("; ", a.Tags)), CsvCell(a.OsText), CsvCell(a.Inventory?.User),
+                CsvCell(a.DiskText), CsvCell(a.LastSeenText), CsvCell(a.AgentVersion), CsvCell(a.LocalNote)));
         return sb.ToString();
     }
 

@@ -488,7 +488,7 @@ public partial class MainViewModel : ObservableObject
     {
         // The remote end is asked to finish only in phases that have a live exchange. The local
         // cleanup, return to the lobby and refresh always happen.
-        if (_client != null && Phase is Phase.Connecting or Phase.EnterCode or Phase.Session)
+        if (_client != null && Phase is Phase.WaitingConsent or Phase.EnterCode or Phase.ConnectPassword or Phase.Session)
         {
             await _client.EndAsync();
         }

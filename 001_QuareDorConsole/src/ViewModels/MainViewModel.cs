@@ -35,7 +35,7 @@ public partial class MainViewModel : ObservableObject
 
     public CertTrust.UntrustedInfo? UntrustedInfo { get; private set; }
 
-    [ObservableProperty] private Phase phase = Phase.SignIn;
+    [ObservableProperty] private Phase phase = Phase.Login;
 
     [ObservableProperty] private string? licenseWarning;
     [ObservableProperty] private bool remoteViewOnly;
@@ -113,7 +113,7 @@ public partial class MainViewModel : ObservableObject
     private Services.BrowserLogin.Result? _browserCode;
     private CancellationTokenSource? _browserWait;
 
-    private (Uri Server, string Id)? _reconnect;
+    private (Uri Uri, string Token)? _reconnect;
     private bool _signedIn;
     private string? _authError;
     private int _reconnectAttempt;
@@ -456,7 +456,7 @@ public partial class MainViewModel : ObservableObject
     {
         if (_update is null) return;
         // Don't swap the binary out from under a live session.
-        if (Phase is Phase.Requesting or Phase.WaitingForApproval or Phase.Session)
+        if (Phase is Phase.WaitingConsent or Phase.EnterCode or Phase.ConnectPassword or Phase.Session)
         {
             Status = "End the session first, then install the update.";
             return;
