@@ -182,6 +182,7 @@ public partial class MainViewModel : ObservableObject
                 if (!er.Ok)
                 {
                     Output += "[administrator command refused] " + er.Message + "\n";
+                    RunningCommand = null;
                     // A refusal that mentions a password clears the stored _elevatedPw.
                     if (er.Message.Contains("password", System.StringComparison.OrdinalIgnoreCase))
                         _elevatedPw = null;

@@ -29,7 +29,7 @@ public partial class MainViewModel : ObservableObject
     /// </summary>
     private RelayClient? _client;
 
-    [ObservableProperty] private BrandInfo sessionBrand = new(null, "QuareDor", null);
+    [ObservableProperty] private BrandInfo? sessionBrand;
 
     [ObservableProperty] private string? untrustedFingerprint;
 
