@@ -126,7 +126,7 @@ public sealed class RelayClient : IAsyncDisposable
         target = string.IsNullOrWhiteSpace(target) ? null : target.Trim();
         // A second call with the same target returns the existing address and starts no new accept
         // loop.
-        if (_rdpListener is not null && _rdpTarget == target) return _rdpListener.LocalEndpoint.ToString();
+        if (_rdpListener is not null && _rdpTarget == target) return _rdpListener.LocalEndpoint.ToString()!;
         // A different target replaces the listener; the old accept loop then sees the new
         // reference and exits.
         _rdpListener?.Stop();
@@ -190,7 +190,7 @@ public sealed class RelayClient : IAsyncDisposable
                 });
             }
         });
-        return _rdpListener.LocalEndpoint.ToString();
+        return _rdpListener.LocalEndpoint.ToString()!;
     }
 
     /// <summary>
@@ -486,10 +486,12 @@ public sealed class RelayClient : IAsyncDisposable
     {
         // Binary frames that arrive before the cipher exists, or that FromBytes cannot parse, are
         // dropped.
-        if (Cipher is null || Envelope.FromBytes(data) is not { } env) return;
-        SessionMsg m;
-        // An exception from Open reaches ReceiveLoop's catch.
-        m = Cipher.Open(env);
+        // Cipher is read once, since a reset on another thread may clear and dispose it meanwhile.
+        if (Cipher is not { } cipher || Envelope.FromBytes(data) is not { } env) return;
+        SessionMsg? m;
+        // A cipher disposed by that reset drops the frame; any other exception from Open reaches
+        // ReceiveLoop's catch.
+        try { m = cipher.Open(env); } catch (ObjectDisposedException) { return; }
         // Tunnel bytes go to the local listener only, never to an event.
         if (m is TunnelData td)
         {
