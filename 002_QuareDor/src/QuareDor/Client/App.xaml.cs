@@ -271,7 +271,7 @@ public partial class App : Application
     /// </summary>
     private void CreateTrayIcon(int attempt)
     {
-        try { _tray?.ForceCreate(enablePersistence: false); }
+        try { _tray?.ForceCreate(enablesEfficiencyMode: false); }
         catch (Exception ex)
         {
             if (attempt == 0) CrashLog.Write(ex, "taskbar not ready (tray icon), retrying");
@@ -737,7 +737,7 @@ public partial class App : Application
         // Queued at low priority, so normal-priority work already on the dispatcher runs first.
         _ui.TryEnqueue(DispatcherQueuePriority.Low, async () =>
         {
-            foreach (var w in new Window?[] { _flyout, _consent, _bar, _chat, _settings, _trust, _invite })
+            foreach (var w in new Window?[] { _flyout, _consent, _bar, _chat, _settings, _trust, _invite, _survey })
                 try { w?.AppWindow.Hide(); } catch { }
             try { _updatePoll?.Stop(); } catch { }
             try { _tray?.Dispose(); } catch { }     // off the taskbar the instant the user hits Quit

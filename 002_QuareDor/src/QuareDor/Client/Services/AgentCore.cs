@@ -127,13 +127,13 @@ public sealed class AgentCore : IDisposable
     public Task Deny(Guid id) => SendAsync(new { type = "Deny", sessionId = id });
     public Task Disconnect() => SendAsync(new { type = "Disconnect" });
     public Task SetViewOnly(bool v) => SendAsync(new { type = "SetViewOnly", viewOnly = v });
-    public Task SetPassword(string current, string @new) => SendAsync(new { type = "SetCommandPassword", current, @new });
+    public Task SetPassword(string? current, string @new) => SendAsync(new { type = "SetCommandPassword", current, @new });
     public Task RemovePassword(string current) => SendAsync(new { type = "RemoveCommandPassword", current });
     public Task SendChat(string text) => SendAsync(new { type = "SendChat", text });
     public Task RequestHelp(string message) => SendAsync(new { type = "RequestHelp", message });
     public Task Status() => SendAsync(new { type = "Status" });
     public Task TrustCert(IReadOnlyList<string> entries) => SendAsync(new { type = "TrustCert", entries });
-    public Task SetUnattended(string current, string @new) => SendAsync(new { type = "SetUnattendedPassword", current, @new });
+    public Task SetUnattended(string? current, string @new) => SendAsync(new { type = "SetUnattendedPassword", current, @new });
     public Task RemoveUnattended(string current) => SendAsync(new { type = "RemoveUnattendedPassword", current });
     public Task SetPolicy(FeaturePolicy policy) => SendAsync(new { type = "SetPolicy", policy });
     public Task EnrollAnswer(Guid inviteId, bool accepted) => SendAsync(new { type = "EnrollAnswer", inviteId, accepted });
