@@ -16,6 +16,7 @@ using QuareDor.Client.Services;
 using QuareDor.Client.Views;
 using H.NotifyIcon;
 using H.NotifyIcon.WinUI;
+using CommunityToolkit.Mvvm.Input;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
