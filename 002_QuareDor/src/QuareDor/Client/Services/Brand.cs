@@ -52,7 +52,8 @@ public sealed class Brand
             try
             {
                 var img = new BitmapImage();
-                await img.SetSourceAsync(new MemoryStream(LogoPng).AsRandomAccessStream());
+                using var stream = new MemoryStream(LogoPng).AsRandomAccessStream();
+                await img.SetSourceAsync(stream);
                 return img;
             }
             catch (Exception ex) { CrashLog.Write(ex, "brand logo"); }
