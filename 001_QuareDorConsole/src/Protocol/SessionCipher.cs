@@ -28,9 +28,12 @@ public sealed class SessionCipher : IDisposable
     private readonly object _lock = new();
     private ulong _sendSeq;
     private ulong _lastRecv;
+    /// <summary>The agent's end of the same session sends with dir 1 and receives dir 2.</summary>
+    private readonly bool _agent;
 
-    internal SessionCipher(byte[] key, Guid sessionId)
+    internal SessionCipher(byte[] key, Guid sessionId, bool agent = false)
     {
+        _agent = agent;
         _aes = new AesGcm(key, 16);
         // The caller's key array is wiped right after AesGcm takes it, so it cannot be reused.
         CryptographicOperations.ZeroMemory(key);
@@ -68,7 +71,7 @@ public sealed class SessionCipher : IDisposable
             // Pre-increment makes the first seq 1, which is always greater than a fresh receiver's
             // mark of 0.
             var seq = ++_sendSeq;
-            var nonce = Nonce(SendDir, seq);
+            var nonce = Nonce(_agent ? RecvDir : SendDir, seq);
             var cipher = new byte[plain.Length];
             var tag = new byte[16];
             _aes.Encrypt(nonce, plain, cipher, tag, Aad(seq));
@@ -84,7 +87,7 @@ public sealed class SessionCipher : IDisposable
             // The cheap checks run before any decryption. With a mark of 5, seq 5 or lower is
             // refused.
             if (e.SessionId != _sessionId || e.Seq <= _lastRecv) return null;
-            var nonce = Nonce(RecvDir, e.Seq);
+            var nonce = Nonce(_agent ? SendDir : RecvDir, e.Seq);
             if (!CryptographicOperations.FixedTimeEquals(nonce, e.Nonce)) return null;
             var plain = new byte[e.Cipher.Length];
             try { _aes.Decrypt(nonce, e.Cipher, e.Tag, plain, Aad(e.Seq)); }

@@ -166,12 +166,12 @@ public static class Spake2
     internal static byte[] Mac(byte[] key, byte[] tt) => HMACSHA256.HashData(key, tt);
 
     /// <summary>Transcript keys to the long-term session cipher.</summary>
-    internal static SessionCipher SessionCipherFor(byte[] ke, Guid sessionId)
+    internal static SessionCipher SessionCipherFor(byte[] ke, Guid sessionId, bool agent = false)
     {
         var sid = Sid(sessionId);
         return new SessionCipher(
             HKDF.DeriveKey(HashAlgorithmName.SHA256, ke, ConfirmLen, sid, [.. "CA2 session"u8, .. sid]),
-            sessionId);
+            sessionId, agent);
     }
 
     internal sealed record Keys(byte[] Ke, byte[] KcA, byte[] KcB, byte[] TT);

@@ -1,0 +1,40 @@
+/*
+ * Stand-in for the relay's and agent's configuration: one small JSON file, ca-agent.json beside the
+ * program, or the file that QUAREDOR_AGENT_SETTINGS names (tests write their own).
+ */
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
+using QuareDor.Console.Protocol;
+
+namespace QuareDor.Agent;
+
+/// <summary>
+/// The relay's port and technician sign-in, this machine's id and name, the folder files are
+/// served from, and the tenants with the enrolment codes that join them.
+/// </summary>
+sealed record AgentSettings(
+    int Port = 5000,
+    string TechToken = "",
+    string TechName = "Technician",
+    string MachineId = "",
+    string DisplayName = "",
+    string FilesFolder = "",
+    List<TenantInfo>? Tenants = null,
+    Dictionary<string, Guid>? EnrollCodes = null)
+{
+    public static string FilePath =>
+        Environment.GetEnvironmentVariable("QUAREDOR_AGENT_SETTINGS") is { Length: > 0 } p
+            ? p : Path.Combine(AppContext.BaseDirectory, "ca-agent.json");
+
+    public static AgentSettings Load() =>
+        JsonSerializer.Deserialize<AgentSettings>(File.ReadAllText(FilePath), Json.Options)!;
+
+    /// <summary>The configured id, else nine digits derived from the machine name.</summary>
+    public string Id => MachineId is { Length: > 0 } id ? id
+        : (BitConverter.ToUInt32(SHA256.HashData(Encoding.UTF8.GetBytes(Environment.MachineName))) % 1_000_000_000).ToString("D9");
+
+    public string Name => DisplayName is { Length: > 0 } n ? n : Environment.MachineName;
+
+    public string HubUrl => $"ws://127.0.0.1:{Port}/hub/session";
+}
