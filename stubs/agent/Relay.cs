@@ -41,7 +41,8 @@ sealed class Relay(AgentSettings settings, Agent agent)
         await _app.StartAsync();
     }
 
-    public Task StopAsync() => _app?.StopAsync() ?? Task.CompletedTask;
+    /// <summary>Gives open sockets a second, then drops them.</summary>
+    public Task StopAsync() => _app?.StopAsync(new CancellationTokenSource(1000).Token) ?? Task.CompletedTask;
 
     public Task WaitForShutdownAsync() => _app?.WaitForShutdownAsync() ?? Task.CompletedTask;
 
@@ -63,7 +64,7 @@ sealed class Relay(AgentSettings settings, Agent agent)
             if (!ok)
             {
                 await tech.SendAsync(new ErrorMsg("Sign-in refused: unknown technician token"));
-                await tech.CloseAsync();
+                await tech.CloseAsync(WebSocketCloseStatus.PolicyViolation);
                 return;
             }
             tech.Name = settings.TechName;
@@ -100,7 +101,7 @@ sealed class TechConn(WebSocket ws)
                 do
                 {
                     r = await ws.ReceiveAsync(buf, CancellationToken.None);
-                    if (r.MessageType == WebSocketMessageType.Close) return;
+                    if (r.MessageType == WebSocketMessageType.Close) { await CloseAsync(WebSocketCloseStatus.NormalClosure); return; }
                     ms.Write(buf, 0, r.Count);
                 } while (!r.EndOfMessage);
                 if (r.MessageType == WebSocketMessageType.Binary)
@@ -123,10 +124,10 @@ sealed class TechConn(WebSocket ws)
     public Task SendSealedAsync(SessionCipher cipher, SessionMsg m) =>
         Send(() => cipher.Seal(m).ToBytes(), WebSocketMessageType.Binary);
 
-    public async Task CloseAsync()
+    public async Task CloseAsync(WebSocketCloseStatus status)
     {
         await _send.WaitAsync();
-        try { await ws.CloseOutputAsync(WebSocketCloseStatus.PolicyViolation, "signed out", CancellationToken.None); }
+        try { await ws.CloseOutputAsync(status, null, CancellationToken.None); }
         catch (Exception ex) when (ex is WebSocketException or ObjectDisposedException) { }
         finally { _send.Release(); }
     }
