@@ -101,7 +101,7 @@ sealed partial class Agent
                 _tray.Emit("UnattendedResult", new { ok, message = msg, unattendedSet = _unattended is not null });
                 break;
             case "SetPolicy":
-                ok = r["policy"] is JsonObject p;
+                ok = r["policy"] is JsonObject;
                 if (ok) _policy = r["policy"].Deserialize<Features>(Json.Options)!;
                 _tray.Emit("PolicyResult", new { ok, message = ok ? "Policy saved" : "No policy given", policy = _policy });
                 break;
