@@ -39,16 +39,17 @@ public sealed partial class MainWindow : Window
     private void ApplyPhase()
     {
         LoginPanel.Visibility = Vm.Phase == Phase.Login ? Visibility.Visible : Visibility.Collapsed;
-        LobbyPanel.Visibility = Vm.Phase is Phase.Lobby or Phase.WaitingConsent or Phase.EnterCode
+        LobbyPanel.Visibility = Vm.Phase is Phase.Lobby or Phase.WaitingConsent or Phase.EnterCode or Phase.ConnectPassword
             ? Visibility.Visible : Visibility.Collapsed;
         SessionPanel.Visibility = Vm.Phase == Phase.Session ? Visibility.Visible : Visibility.Collapsed;
 
-        CodePanel.Visibility = Vm.Phase == Phase.EnterCode ? Visibility.Visible : Visibility.Collapsed;
-        ConsentCard.Visibility = Vm.Phase is Phase.WaitingConsent or Phase.EnterCode ? Visibility.Visible : Visibility.Collapsed;
+        // ConnectPassword asks again for the unattended password, which the code card holds.
+        CodePanel.Visibility = Vm.Phase is Phase.EnterCode or Phase.ConnectPassword ? Visibility.Visible : Visibility.Collapsed;
+        ConsentCard.Visibility = Vm.Phase is Phase.WaitingConsent or Phase.EnterCode or Phase.ConnectPassword ? Visibility.Visible : Visibility.Collapsed;
         RequestCard.Visibility = Vm.Phase == Phase.Lobby ? Visibility.Visible : Visibility.Collapsed;
         WaitRing.IsActive = Vm.Phase == Phase.WaitingConsent;
         WaitRing.Visibility = Vm.Phase == Phase.WaitingConsent ? Visibility.Visible : Visibility.Collapsed;
-        Step2Icon.Visibility = Vm.Phase == Phase.EnterCode ? Visibility.Visible : Visibility.Collapsed;
+        Step2Icon.Visibility = Vm.Phase is Phase.EnterCode or Phase.ConnectPassword ? Visibility.Visible : Visibility.Collapsed;
         RequestButton.IsEnabled = Vm.Phase == Phase.Lobby;
 
         TechPill.Visibility = Vm.Phase == Phase.Login ? Visibility.Collapsed : Visibility.Visible;
@@ -202,50 +203,9 @@ public sealed partial class MainWindow : Window
             Vm.ToggleFavourite(id);
     }
 
-    private async void Note_Click(object sender, RoutedEventArgs e)
-    {
-        if (sender is not MenuFlyoutItem item || item.Tag is not string id) return;
-        // AcceptsReturn lets Enter add new lines, and the default button is Cancel, so a note is
-        // saved only by clicking Save.
-        var box = new TextBox { PlaceholderText = "Note shown under this client", AcceptsReturn = true, MinHeight = 72 };
-        if (Vm.Notes.TryGetValue(id, out var existing)) box.Text = existing;
-        var dialog = new ContentDialog
-        {
-            XamlRoot = Content.XamlRoot,
-            Title = $"Note for {id}",
-            Content = box,
-            PrimaryButtonText = "Save",
-            CloseButtonText = "Cancel",
-            DefaultButton = ContentDialogButton.Close,
-        };
-        // A null text is stored as an empty string.
-        if (await dialog.ShowAsync() == ContentDialogResult.Primary)
-            Vm.SetNote(id, box.Text ?? "");
-    }
-
     private void Reconnect_Click(object sender, RoutedEventArgs e)
     {
         if (sender is Button b && b.Tag is string id) Vm.Reconnect(id);
-    }
-
-    private async void ExportCsv_Click(object sender, RoutedEventArgs e)
-    {
-        var picker = new Windows.Storage.Pickers.FileSavePicker
-        {
-            SuggestedFileName = "GCM-clients",
-            FileTypeChoices = { { "CSV file", new List<string> { ".csv" } } },
-        };
-        // A desktop WinUI picker has to be tied to the window handle before it can be shown.
-        InitializeWithWindow.Initialize(picker, WindowNative.GetWindowHandle(this));
-        var file = await picker.PickSaveFileAsync();
-        // A cancelled picker returns null and nothing is written.
-        if (file == null) return;
-        try
-        {
-            await Windows.Storage.FileIO.WriteTextAsync(file, Vm.ExportCsv());
-            Vm.Status = $"Exported {Vm.Clients.Count} clients to {file.Name}";
-        }
-        catch (Exception ex) { Vm.Status = "Export failed: " + ex.Message; }
     }
 
     private void SearchShortcut_Invoked(KeyboardAccelerator sender, KeyboardAcceleratorInvokedEventArgs args)
@@ -365,12 +325,12 @@ public sealed partial class MainWindow : Window
             win.Closed += (_, _) => _monitorWindows.Remove(win);
             try
             {
-                if (n < displays.Count) win.PlaceOn(displays[n], setRestore: true);
+                if (n < displays.Count) win.PlaceOn(displays[n], maximize: true);
                 else
                 {
                     usedAny = true;
                     // Without a known own display, overflow windows are left where they open.
-                    if (own != null) win.PlaceOn(own, setRestore: false, cascade: overflow++);
+                    if (own != null) win.PlaceOn(own, maximize: false, cascade: overflow++);
                 }
             }
             catch (Exception ex) { CrashLog.Write(ex, "monitor placement"); }
@@ -431,40 +391,6 @@ public sealed partial class MainWindow : Window
         }
     }
 
-    private async void Invite_Click(object sender, RoutedEventArgs e)
-    {
-        if (sender is not Button { Tag: string machineId }) return;
-        // The link goes to the clipboard as a web link rather than plain text, so the URL string
-        // must parse as a Uri.
-        var url = Vm.InviteUrl(machineId);
-        var box = new TextBox { Text = url, IsReadOnly = true, TextWrapping = TextWrapping.Wrap };
-        var dialog = new ContentDialog
-        {
-            XamlRoot = Content.XamlRoot,
-            Title = "Remote connection link",
-            Content = new StackPanel
-            {
-                Spacing = 8,
-                Children =
-                {
-                    new TextBlock { Text = "Anyone with this link can open a browser remote session — it does not need the agent installed.", TextWrapping = TextWrapping.Wrap },
-                    box,
-                },
-            },
-            PrimaryButtonText = "Copy link",
-            CloseButtonText = "Close",
-            DefaultButton = ContentDialogButton.Primary,
-        };
-        var result = await dialog.ShowAsync();
-        if (result == ContentDialogResult.Primary)
-        {
-            var package = new DataPackage();
-            package.SetWebLink(new Uri(url));
-            try { Windows.ApplicationModel.DataTransfer.Clipboard.SetContent(package); Vm.Status = "Invite link copied"; }
-            catch (Exception ex) { Vm.Status = "Clipboard: " + ex.Message; }
-        }
-    }
-
     private void ConnectManage_Click(object sender, RoutedEventArgs e)
     {
         if (sender is FrameworkElement { Tag: string machineId }) Vm.ConnectManageCommand.Execute(machineId);
@@ -485,18 +411,6 @@ public sealed partial class MainWindow : Window
         if (sender is FrameworkElement { Tag: string machineId }) Vm.ConnectFilesCommand.Execute(machineId);
     }
 
-    private async void PasteClipboard_Click(object sender, RoutedEventArgs e)
-    {
-        try
-        {
-            var data = Windows.ApplicationModel.DataTransfer.Clipboard.GetContent();
-            // The whole clipboard view goes to the file view, which decides what it can use as a
-            // path.
-            await _fileView.PastePathAsync(data);
-        }
-        catch (Exception ex) { Vm.Status = "Clipboard: " + ex.Message; }
-    }
-
     /// "Send clipboard": put the tech's clipboard *contents* — text or a picture — into the
     /// remote PC's clipboard, not just the text you can see in the session box by Ctrl+V.
     private async void PutClipboard_Click(object sender, RoutedEventArgs e)
@@ -509,12 +423,12 @@ public sealed partial class MainWindow : Window
             if (data.Contains(StandardDataFormats.Text))
             {
                 var text = await data.GetTextAsync();
-                if (!string.IsNullOrEmpty(text)) { Vm.SetRemoteClipboardText(text); return; }
+                if (!string.IsNullOrEmpty(text)) { await Vm.SetRemoteClipboardAsync(text); return; }
             }
             if (data.Contains(StandardDataFormats.Bitmap))
             {
                 var png = await ClipboardBitmapAsPng(data);
-                if (png != null) Vm.SendRemoteClipboardPng(png);
+                if (png != null) await Vm.SetRemoteClipboardImageAsync(png);
             }
         }
         catch (Exception ex) { Vm.Status = "Clipboard: " + ex.Message; }
@@ -543,8 +457,8 @@ public sealed partial class MainWindow : Window
         return bytes;
     }
 
-    /// A dragged file or folder lands in the session's *current folder*. Folders are zipped
-    /// on a worker thread — a folder can be gigabytes, and the transfer itself has no cap.
+    /// A dragged file lands in the session's *current folder* (on the screen: the remote Desktop);
+    /// FilesDroppedAsync uploads files only.
     private void Files_DragOver(object sender, DragEventArgs e)
     {
         if (e.DataView.Contains(StandardDataFormats.StorageItems))
@@ -554,47 +468,17 @@ public sealed partial class MainWindow : Window
         }
     }
 
-    private async Task DroppedFilesAsync(DragEventArgs e, string? remoteDir)
-    {
-        // The deferral keeps the drag data usable across the awaits below and is always completed
-        // in finally.
-        var deferral = e.GetDeferral();
-        try
-        {
-            if (!e.DataView.Contains(StandardDataFormats.StorageItems)) return;
-            var items = await e.DataView.GetStorageItemsAsync();
-            // Items are read on a worker thread so large files or folders do not block the UI.
-            var results = await Task.Run(() => items
-                .Select(item => FilesView.ReadItem(item.Path)).ToList());
-            var reads = results.Where(read => read.Error == null).ToList();
-            // Failures are counted from the item total. Example: 3 items with 1 unreadable shows
-            // "Uploading 2, skipped 1…", and with all unreadable the first error is shown.
-            var failed = items.Count - reads.Count;
-            if (reads.Count == 0)
-            {
-                Vm.Status = failed == 0 ? "Nothing to upload" : $"Could not read {failed} item(s): {results.First(read => read.Error != null).Error}";
-                return;
-            }
-            Vm.Status = failed == 0
-                ? (reads.Count == 1 ? $"Uploading {Path.GetFileName(reads[0].Path)}…" : $"Uploading {reads.Count} items…")
-                : $"Uploading {reads.Count}, skipped {failed}…";
-            await Vm.UploadDroppedAsync(reads.Select(read => (read.Path, read.Data)).ToList(), remoteDir);
-        }
-        catch (Exception ex) { Vm.Status = "Upload failed: " + ex.Message; }
-        finally { deferral.Complete(); }
-    }
-
     private async void Screen_Drop(object sender, DragEventArgs e)
     {
         // Drops on the screen go to the remote target named "desktop:".
-        try { await DroppedFilesAsync(e, "desktop:"); }
+        try { await FilesDroppedAsync(e, "desktop:"); }
         catch (Exception ex) { ReportError(ex, "Screen_Drop"); }
     }
 
     private async void FileList_Drop(object sender, DragEventArgs e)
     {
         // Drops on the file list pass no folder, leaving the target to the view model.
-        try { await DroppedFilesAsync(e, null); }
+        try { await FilesDroppedAsync(e, null); }
         catch (Exception ex) { ReportError(ex, "FileList_Drop"); }
     }
 
@@ -618,7 +502,7 @@ public sealed partial class MainWindow : Window
             // Size and pixels are copied before encoding starts, so frames arriving during the
             // awaits cannot change the saved image.
             int width = _width, height = _height;
-            var bytes = (byte[])_bitmap.Clone();
+            var bytes = (byte[])_pixels.Clone();
             using var stream = await file.OpenAsync(FileAccessMode.ReadWrite);
             var encoder = await BitmapEncoder.CreateAsync(BitmapEncoder.PngEncoderId, stream);
             // Alpha is ignored and 96 DPI is set, so the PNG matches the screen pixels at 1:1.

@@ -1,7 +1,7 @@
 /*
  * Drives the main console window: it shows and hides the side panels, turns Enter in single-line
- * fields into view-model commands, and runs the dialogs for RDP targets, elevation, server trust,
- * script editing and script import or export. Remote screen messages come in through OnScreen and
+ * fields into view-model commands, runs the elevation and script-review dialogs, and hands script
+ * editing to PromptScriptAsync. Remote screen messages come in through OnScreen and
  * wait in a queue. A single PumpScreenAsync loop drains that queue: it applies mode changes itself
  * and batches runs of frames for RenderFramesAsync. RenderFramesAsync decodes tiles in the
  * background, blits them into the shared _pixels buffer, and writes only the changed row strip
@@ -153,90 +153,11 @@ public sealed partial class MainWindow : Window
         }
     }
 
-    /// <summary>
-    /// Asks which address the remote should use to reach the console: its own Tailscale
-    /// IP (so it can connect while on WSL, for example) or the host as the server has it.
-    /// </summary>
-    private async Task<string?> AskRdpTargetAsync()
-    {
-        var panel = new StackPanel { Spacing = 10 };
-        // The Tailscale option is preselected only when the view model has an address, and the
-        // console option only when it has none, so exactly one starts checked.
-        var ts = new RadioButton
-        {
-            Content = $"Its Tailscale IP ({Vm.TailscaleAddress ?? "not available until it reports"})"
-                      + "\r\nFor a device on the other side of the tailnet that includes WSL",
-            IsChecked = Vm.TailscaleAddress is not null
-        };
-        var console = new RadioButton
-        {
-            Content = $"The console's address ({Vm.Host})\r\nFor a device on the same network",
-            IsChecked = Vm.TailscaleAddress is null
-        };
-        panel.Children.Add(new TextBlock
-        {
-            Text = "How should the remote reach this console for an RDP session?",
-            TextWrapping = TextWrapping.Wrap
-        });
-        panel.Children.Add(ts);
-        panel.Children.Add(console);
-
-        // Closing the prompt cancels the session rather than picking an address.
-        var dialog = new ContentDialog
-        {
-            Title = "Remote Desktop",
-            Content = panel,
-            CloseButtonText = "Cancel",
-            PrimaryButtonText = "Continue",
-            DefaultButton = ContentDialogButton.Primary,
-            XamlRoot = Content.XamlRoot
-        };
-
-        // The flyout mirrors the two radio buttons as menu items with the same text and starting
-        // check state, giving a second way to pick between them.
-        var picks = new MenuFlyout();
-        RadioButton[] options = [ts, console];
-        foreach (var option in options)
-        {
-            var item = new RadioMenuFlyoutItem
-            {
-                Text = (string)option.Content,
-                IsChecked = option.IsChecked == true
-            };
-            // A menu click checks its matching radio button and unchecks the other, then checks
-            // only itself among the menu items, so both sets stay in step and the dialog's result
-            // reads the radio buttons.
-            item.Click += (_, _) =>
-            {
-                Array.ForEach(options, o => o.IsChecked = o == option);
-                foreach (var other in picks.Items.OfType<RadioMenuFlyoutItem>())
-                {
-                    other.IsChecked = other == item;
-                }
-            };
-            picks.Items.Add(item);
-        }
-        dialog.SecondaryButtonText = "Choose address…";
-        // The secondary button does not close the dialog; it only anchors the flyout to it.
-        dialog.SecondaryButtonClick += (_, args) =>
-        {
-            args.Cancel = true; // keep the prompt open; the flyout picks between its two sides
-            picks.ShowAt(dialog, new FlyoutShowOptions { ShowMode = FlyoutShowMode.Standard });
-        };
-
-        var result = await dialog.ShowAsync();
-        // Any close other than Continue returns null. Otherwise the result is "tailscale" when
-        // that radio is checked and "console" when it is not; for example, with no Tailscale
-        // address and no change, the result is "console".
-        return result != ContentDialogResult.Primary ? null
-            : ts.IsChecked == true ? "tailscale" : "console";
-    }
-
     private async Task<string?> AskElevatedPasswordAsync()
     {
         // The placeholder names the connected user so the technician knows which account's
         // password is meant.
-        var box = new PasswordBox { PlaceholderText = "Windows password for " + Vm.ConnectedUser + " (optional)" };
+        var box = new PasswordBox { PlaceholderText = "Windows password for " + Vm.SessionAgent?.UserText + " (optional)" };
         var dialog = new ContentDialog
         {
             Title = "Elevation needed",
@@ -276,6 +197,12 @@ public sealed partial class MainWindow : Window
         };
     }
 
+    /// <summary>A theme brush from the application resources, grey when the key is missing.</summary>
+    private static Brush ResourceBrush(string key) =>
+        Application.Current.Resources.TryGetValue(key, out var value) && value is Brush brush
+            ? brush
+            : new SolidColorBrush(Colors.Gray);
+
     private void FileList_DoubleTapped(object sender, Microsoft.UI.Xaml.Input.DoubleTappedRoutedEventArgs e)
     {
         // Opens the selected item rather than the element under the tap; with nothing selected, a
@@ -308,7 +235,7 @@ public sealed partial class MainWindow : Window
         // A null file means the picker was cancelled, so nothing is uploaded.
         if (file is not null)
         {
-            await Vm.UploadFileAsync(file.Path);
+            await Vm.UploadAsync(file.Path);
         }
     }
 
@@ -395,25 +322,38 @@ public sealed partial class MainWindow : Window
     }
 
     /// <summary>
-    /// Saving is writing the joined file again. Editing scripts from a per-device
-    /// catalog on a read-only mirror leaves the bundled copy saved locally - usually
-    /// what was wanted anyway.
+    /// Shows the script for review and editing; returns the text for the command box, or null when
+    /// cancelled. Accepting also picks the script's shell, so it runs where it was written for.
     /// </summary>
-    private Task EditScriptAsync(string? original, ScriptItem draft, string title)
-        => Vm.SaveScriptAsync(original, draft) switch
+    private async Task<string?> ShowScriptDialogAsync(ScriptItem script)
+    {
+        var body = new TextBox
         {
-            ScriptSave.Empty => Task.CompletedTask,
-            ScriptSave.Conflict => ShowAsync(
-                title,
-                "A script by that name already exists. Pick another name, or edit that one from the list.",
-                "New script…"),
-            ScriptSave.Reference => ShowAsync(
-                title,
-                $"Name a file for a {Vm.SelectedScript!.Reference} reference to relink, or paste a whole file into text.",
-                text => { draft.Body = text; return EditScriptAsync(original, draft, title); },
-                "New script…"),
-            _ => Task.CompletedTask // saved, and the list follows
+            Text = script.Body, AcceptsReturn = true, TextWrapping = TextWrapping.Wrap,
+            FontFamily = new FontFamily("Consolas"), MinHeight = 120, MaxHeight = 320,
         };
+        var panel = new StackPanel { Spacing = 8, MinWidth = 420 };
+        if (script.Description.Length > 0)
+        {
+            panel.Children.Add(new TextBlock { Text = script.Description, TextWrapping = TextWrapping.Wrap });
+        }
+        panel.Children.Add(body);
+        var dialog = new ContentDialog
+        {
+            Title = script.Name + (script.IsCmd ? " (cmd)" : " (PowerShell)"),
+            Content = panel,
+            PrimaryButtonText = "Put in the command box",
+            CloseButtonText = "Cancel",
+            DefaultButton = ContentDialogButton.Primary,
+            XamlRoot = Content.XamlRoot
+        };
+        if (await dialog.ShowAsync() != ContentDialogResult.Primary)
+        {
+            return null;
+        }
+        Vm.UsePowerShell = !script.IsCmd;
+        return body.Text;
+    }
 
     /// <summary>
     /// A built-in cannot be edited in place; the dialog opens on a copy instead.
@@ -435,13 +375,13 @@ public sealed partial class MainWindow : Window
                 var draft = script.Clone();
                 draft.BuiltIn = false;
                 draft.Name = Vm.CopyName(script.Name);
-                await EditScriptAsync(null, draft, "Copy built-in script");
+                await PromptScriptAsync("Copy built-in script", draft, null);
             }
             else
             {
                 // The user script is edited on a clone, so a cancelled edit leaves the listed item
                 // untouched; passing the original name lets the save find the entry it replaces.
-                await EditScriptAsync(script.Name, script.Clone(), "Edit script");
+                await PromptScriptAsync("Edit script", script.Clone(), script.Name);
             }
         }
         catch (Exception ex)
@@ -450,25 +390,6 @@ public sealed partial class MainWindow : Window
             // unhandled, so they are caught and reported here.
             ReportError(ex, nameof(EditScript_Click));
         }
-    }
-
-    private async void DeleteScript_Click(object sender, RoutedEventArgs e)
-    {
-        var script = Vm.SelectedScript;
-        // Built-in scripts are silently skipped; only user scripts can be deleted.
-        if (script is null || script.BuiltIn)
-        {
-            return;
-        }
-
-        // Only the primary button in the confirmation goes on to delete; any other answer keeps
-        // the script.
-        if (await Confirm($"Delete “{script.Name}”?", "Remove it from your scripts.") != ContentDialogResult.Primary)
-        {
-            return;
-        }
-
-        Vm.DeleteScript(script);
     }
 
     /// <summary>
@@ -493,7 +414,7 @@ public sealed partial class MainWindow : Window
                 Body = Vm.Command.Trim(),
                 Shell = Vm.UsePowerShell ? "ps" : "cmd"
             };
-            await EditScriptAsync(null, draft, "Save command as script");
+            await PromptScriptAsync("Save command as script", draft, null);
         }
         catch (Exception ex)
         {
@@ -506,93 +427,11 @@ public sealed partial class MainWindow : Window
         try
         {
             // Opens the editor on an empty script with no original, so saving adds it.
-            await EditScriptAsync(null, new ScriptItem(), "New script");
+            await PromptScriptAsync("New script", new ScriptItem(), null);
         }
         catch (Exception ex)
         {
             ReportError(ex, nameof(NewScript_Click));
-        }
-    }
-
-    /// <summary>
-    /// Imports a collection: a local scripts.json file (copied in), or a directory with a
-    /// scripts.json inside it, which is linked to by path and read fresh on every
-    /// sign-in. Entries whose name already exists here are skipped.
-    /// </summary>
-    private async void ImportScripts_Click(object sender, RoutedEventArgs e)
-    {
-        try
-        {
-            var picker = new Windows.Storage.Pickers.FileOpenPicker();
-            WinRT.Interop.InitializeWithWindow.Initialize(
-                picker, WinRT.Interop.WindowNative.GetWindowHandle(this));
-            // Only .json files can be picked; the dialog then asks what to do with the file or its
-            // folder.
-            picker.FileTypeFilter.Add(".json");
-            var file = await picker.PickSingleFileAsync();
-            if (file is null)
-            {
-                return;
-            }
-
-            // The folder is the picked file's directory and is what the Build choice works from.
-            var folder = Path.GetDirectoryName(file.Path);
-            var dialog = new ContentDialog
-            {
-                Title = "Import scripts",
-                Content = "Import scripts as .json, or build a linked catalog which is opened straight from where it is kept.\r\n" +
-                          $"- Import: copies {file.Name}\r\n- Build: links every .json in {folder}",
-                PrimaryButtonText = "Import",
-                SecondaryButtonText = "Build",
-                CloseButtonText = "Cancel",
-                DefaultButton = ContentDialogButton.Primary,
-                XamlRoot = Content.XamlRoot
-            };
-            var choice = await dialog.ShowAsync();
-            // None means Cancel or a dismissed dialog, and nothing is imported.
-            if (choice == ContentDialogResult.None)
-            {
-                return;
-            }
-
-            // Import adopts the picked file's path directly. Build calls Importer.Build on the
-            // folder with this host's collection path and adopts what it returns, so a null result
-            // adopts nothing.
-            var inbox = choice == ContentDialogResult.Primary
-                ? file.Path
-                : Importer.Build(folder!, Settings.CollectionPath(Vm.Host));
-            if (inbox is not null)
-            {
-                Vm.AdoptLinkedCollection(inbox);
-            }
-        }
-        catch (Exception ex)
-        {
-            ReportError(ex, nameof(ImportScripts_Click));
-        }
-    }
-
-    private async void ExportScripts_Click(object sender, RoutedEventArgs e)
-    {
-        try
-        {
-            var picker = new Windows.Storage.Pickers.FileSavePicker();
-            WinRT.Interop.InitializeWithWindow.Initialize(
-                picker, WinRT.Interop.WindowNative.GetWindowHandle(this));
-            picker.FileTypeChoices.Add("Script file", new List<string> { ".json" });
-            picker.SuggestedFileName = "scripts";
-            var file = await picker.PickSaveFileAsync();
-            if (file is not null)
-            {
-                // Export copies this host's scripts file as it is on disk; the count in the status
-                // comes from the in-memory list.
-                File.Copy(Settings.ScriptsPath(Vm.Host), file.Path, overwrite: true);
-                Vm.Status = $"Exported {Vm.Scripts.Count} script(s) to {file.Name}.";
-            }
-        }
-        catch (Exception ex)
-        {
-            ReportError(ex, nameof(ExportScripts_Click));
         }
     }
 
@@ -1123,28 +962,5 @@ public sealed partial class MainWindow : Window
             _ = Vm.SendInputAsync(new InputEvent(InputKind.Key, 0, 0, 0, 0, vk, true));
         }
         _keysDown.Clear();
-    }
-
-    private async Task AskTrustAsync(string fp)
-    {
-        // The fingerprint is shown in full so it can be compared with the one on the remote's
-        // screen.
-        var dlg = new ContentDialog
-        {
-            Title = "Trust this server?",
-            Content = new TextBlock
-            {
-                Text = "First connection to:\n" + fp +
-                       "\n\nIf this is not the expected server - verify the fingerprint on the remote's screen.",
-                TextWrapping = TextWrapping.Wrap,
-            },
-            PrimaryButtonText = "Trust",
-            CloseButtonText = "Abort",
-            DefaultButton = ContentDialogButton.Primary,
-            XamlRoot = Content.XamlRoot,
-        };
-        var result = await dlg.ShowAsync();
-        // Only Trust answers true; Abort and a dismissed dialog both answer false.
-        Vm.UserTrustAnswer(result == ContentDialogResult.Primary);
     }
 }

@@ -22,7 +22,7 @@ namespace QuareDor.Console;
 public sealed partial class MainWindow
 {
     /// <summary>Asks for the remote PC's unattended password; null when cancelled.</summary>
-    private async System.Threading.Tasks.Task<string?> AskAdminPasswordAsync(string packageId)
+    private async System.Threading.Tasks.Task<string?> AskAdminPasswordAsync(string? packageId)
     {
         // The password stays masked while typed and is read from the box only after the dialog
         // closes.
@@ -151,19 +151,25 @@ public sealed partial class MainWindow
     /// Turns dropped files into uploads to <paramref name="remoteDir"/>.
     /// Folders are not uploaded.
     /// </summary>
-    private async System.Threading.Tasks.Task FilesDroppedAsync(DragEventArgs e, string remoteDir)
+    private async System.Threading.Tasks.Task FilesDroppedAsync(DragEventArgs e, string? remoteDir)
     {
         if (!e.DataView.Contains(StandardDataFormats.StorageItems)) return;
 
-        var items = await e.DataView.GetStorageItemsAsync();
-        // Each upload is awaited before the next one starts, so an exception from UploadAsync
-        // skips the remaining files.
-        foreach (var file in items.OfType<StorageFile>())
-            await Vm.UploadAsync(file.Path, remoteDir);
-        // Non-file items are never uploaded, and this message appears only after the files have
-        // been sent.
-        if (items.Any(i => i is not StorageFile))
-            Vm.Status = "Folders can't be dropped: drop the files inside them.";
+        // The deferral keeps the drag data usable across the awaits below.
+        var deferral = e.GetDeferral();
+        try
+        {
+            var items = await e.DataView.GetStorageItemsAsync();
+            // Each upload is awaited before the next one starts, so an exception from UploadAsync
+            // skips the remaining files.
+            foreach (var file in items.OfType<StorageFile>())
+                await Vm.UploadAsync(file.Path, remoteDir);
+            // Non-file items are never uploaded, and this message appears only after the files have
+            // been sent.
+            if (items.Any(i => i is not StorageFile))
+                Vm.Status = "Folders can't be dropped: drop the files inside them.";
+        }
+        finally { deferral.Complete(); }
     }
 
     /// <summary>

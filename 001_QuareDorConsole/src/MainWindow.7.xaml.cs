@@ -130,7 +130,7 @@ public sealed partial class MainWindow
       }
       
       // Show tenant picker dialog
-      string name = this.Vm.Agents.FirstOrDefault(a => a.ClientId == id)?.DisplayName ?? id;
+      string name = this.Vm.Agents.FirstOrDefault(a => a.MachineId == id)?.DisplayName ?? id;
       // The items are projected from Tenants in the same order, so SelectedIndex maps straight
       // back to Tenants[index] when the invitation is sent.
       Microsoft.UI.Xaml.Controls.ComboBox combo = new Microsoft.UI.Xaml.Controls.ComboBox { Header = "Tenant", ItemsSource = this.Vm.Tenants.Select(t => t.Name).ToList(), SelectedIndex = 0, HorizontalAlignment = Microsoft.UI.Xaml.HorizontalAlignment.Stretch };

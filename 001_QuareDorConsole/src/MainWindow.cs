@@ -25,7 +25,7 @@ public sealed partial class MainWindow : Window
     /// outer try catches everything. The inner try handles only the logo and icon loading, so
     /// colours and text already applied stay when loading fails.
     /// </summary>
-    private async void ApplyConsoleBrand(BrandInfo b)
+    private async void ApplyConsoleBrand(BrandInfo? b)
     {
         try
         {
@@ -38,6 +38,8 @@ public sealed partial class MainWindow : Window
             var version = _brandVersion;
             // Supplies the fallback product name and the two fallback hex colours used below.
             var unbranded = new BrandInfo("QuareDor", "", "#1E3A8A", "#0EA5A4", null, null, null);
+            // A branding message without a brand means the stock look.
+            b ??= unbranded;
             // Always overwrite the live brush colors — from the unbranded defaults when the brand
             // has no usable color, otherwise from the brand.
             var primary = BrandAssets.Parse(b.PrimaryColor, BrandAssets.Parse(unbranded.PrimaryColor, default));
@@ -200,5 +202,14 @@ public sealed partial class MainWindow : Window
         {
             _trustDialogOpen = false;
         }
+    }
+
+    /// <summary>One caption and its selectable value in the trust dialog; mono for addresses and fingerprints.</summary>
+    private static void AddTrustRow(StackPanel panel, string label, string value, bool mono)
+    {
+        panel.Children.Add(new TextBlock { Text = label, Opacity = 0.75, FontSize = 12 });
+        var text = new TextBlock { Text = value, IsTextSelectionEnabled = true, TextWrapping = TextWrapping.Wrap };
+        if (mono) text.FontFamily = new FontFamily("Consolas");
+        panel.Children.Add(text);
     }
 }

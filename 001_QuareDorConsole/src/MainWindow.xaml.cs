@@ -41,7 +41,7 @@ public sealed partial class MainWindow : Window
     private bool _closingDone;
     private bool _windowActive = true;
     private bool _screenActive;
-    private readonly DispatcherQueueTimer _clock;
+    private readonly Microsoft.UI.Dispatching.DispatcherQueueTimer _clock;
     // Monitor 0 lives in this window; monitors 1..N-1 get their own borderless window on the
     // corresponding display. Arrangement is canonical-ID sorted so every host lays out the same.
     private readonly List<MonitorWindow> _monitorWindows = new();
@@ -51,7 +51,7 @@ public sealed partial class MainWindow : Window
     private bool _screenPumping;
     private bool _diagManage;
     private ScreenInfo? _lastInfo;
-    private List<MonitorRect> _openedLayout = new();
+    private List<MonitorRect>? _openedLayout = new();
     /// <summary>
     /// Holds the fingerprint of the untrusted certificate last prompted for; OnVmChanged compares
     /// against it so the same fingerprint does not reopen the prompt.
@@ -103,9 +103,9 @@ public sealed partial class MainWindow : Window
         // The taskbar flashes only while the window is inactive; the Activated handler stops it
         // when the user returns.
         Vm.HelpRequestArrived += _ => { if (!_windowActive) TaskbarFlash.Start(this); };
-        Vm.UninstallPasswordPrompt = AskUninstallPasswordAsync;
+        Vm.UninstallPasswordPrompt = AskAdminPasswordAsync;
         Vm.ElevatedPasswordPrompt = AskElevatedPasswordAsync;
-        Vm.RdpTargetPrompt = AskRdpTargetAsync;
+        Vm.RdpTargetPrompt = AskRemoteDesktopTargetAsync;
 
         // Remote→local clipboard: text goes to the WinRT clipboard, a picture as a bitmap.
         Vm.RemoteClipboardReceived += text =>
@@ -168,9 +168,9 @@ public sealed partial class MainWindow : Window
         // land on the wire before the process goes away.
         AppWindow.Closing += async (_, e) =>
         {
-            // Only Attached, Reconnecting and Leaving need the end handshake; in every other phase
-            // the close proceeds untouched.
-            if (_closingDone || Vm.Phase is not (Phase.Attached or Phase.Reconnecting or Phase.Leaving)) return;
+            // Only a live session needs the end handshake; in every other phase the close
+            // proceeds untouched.
+            if (_closingDone || Vm.Phase != Phase.Session) return;
             e.Cancel = true;
             // WaitAsync caps the wait at two seconds and throws TimeoutException after that; the
             // catch logs it and the window still closes.
@@ -203,26 +203,6 @@ public sealed partial class MainWindow : Window
     // app starts looking, and switch to the tenant's the moment a session is up. "QuareDor"
     // and the brand-consultants mark are the defaults, so a console that was never set up keeps
     // showing them. A logo that fails to load just leaves the last one in place.
-    private async void ApplyConsoleBrand(BrandInfo b)
-    {
-        try
-        {
-            // A default brand keeps the bundled logo loaded in the constructor; a custom one
-            // replaces both logo images with the same source.
-            if (!b.IsDefault) { LoginLogo.Source = await BrandAssets.LogoAsync(b); TitleLogo.Source = LoginLogo.Source; }
-            // Tenant names from the server already come in "Name - Service" form; only pad it out for ones barely.
-            TitleProduct.Text = b.ProductName == "QuareDor" ? " QuareDor+ - Service"
-                              : b.ProductName.Length > 8 ? b.ProductName : b.ProductName + " - Platform";
-            LoginTitle.Text = "Sign in to " + b.ProductName;
-            // The subtitle changes only for a non-default brand with a company name; otherwise the
-            // XAML text stays.
-            if (!b.IsDefault && !string.IsNullOrWhiteSpace(b.CompanyName)) LoginSubtitle.Text = "A secure remote-support portal for " + b.CompanyName + ".";
-            TechPill.Visibility = b.TechEnabled ? Visibility.Visible : Visibility.Collapsed;
-            PartnerPill.Visibility = b.PartnerEnabled ? Visibility.Visible : Visibility.Collapsed;
-        }
-        catch (Exception ex) { ReportError(ex, "ApplyConsoleBrand"); }
-    }
-
     private async void ApplySessionBrand(BrandInfo? b)
     {
         try
@@ -304,7 +284,7 @@ public sealed partial class MainWindow : Window
                 TrustCertBar.IsOpen = Vm.UntrustedFingerprint is not null;
                 // The bar follows any fingerprint, but the dialog opens only for one not already
                 // asked about.
-                if (Vm.UntrustedFingerprint is { } fp && fp != _trustAskedFor) AskTrustAsync(fp);
+                if (Vm.UntrustedFingerprint is { } fp && fp != _trustAskedFor) _ = AskTrustCertificateAsync(fp);
                 break;
             case nameof(MainViewModel.Output):
                 // Asking for a vertical offset of double.MaxValue scrolls to the bottom, since the
