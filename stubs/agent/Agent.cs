@@ -18,6 +18,7 @@ sealed partial class Agent
     private static readonly TimeSpan ConsentTime = TimeSpan.FromSeconds(60);
     private static readonly TimeSpan CodeTime = TimeSpan.FromMinutes(5);
     private static readonly TimeSpan LockTime = TimeSpan.FromMinutes(15);
+    private static readonly TimeSpan InviteTime = TimeSpan.FromMinutes(10);
 
     private readonly AgentSettings _settings;
     private readonly Tray _tray;
@@ -32,6 +33,8 @@ sealed partial class Agent
     /// <summary>Ended sessions whose survey may still be answered.</summary>
     private readonly HashSet<Guid> _surveys = [];
     private DateTimeOffset _lockedUntil;
+    /// <summary>Enrolment invitations the tray has not answered yet.</summary>
+    private readonly Dictionary<Guid, (TechConn Tech, TenantInfo Tenant)> _invites = [];
 
     public Agent(AgentSettings settings, Tray tray)
     {
@@ -105,10 +108,20 @@ sealed partial class Agent
                 if (ok) _policy = r["policy"].Deserialize<Features>(Json.Options)!;
                 _tray.Emit("PolicyResult", new { ok, message = ok ? "Policy saved" : "No policy given", policy = _policy });
                 break;
-            case "EnrollCode": Enroll(r["code"]?.GetValue<string>()?.Trim() ?? ""); break;
+            case "EnrollCode":
+                var code = r["code"]?.GetValue<string>()?.Trim() ?? "";
+                var tenantId = _settings.EnrollCodes?.FirstOrDefault(c => string.Equals(c.Key, code, StringComparison.OrdinalIgnoreCase)).Value;
+                Enroll(_settings.Tenants?.FirstOrDefault(t => t.Id == tenantId), "This enrolment code is not known");
+                break;
+            case "EnrollAnswer" when Guid.TryParse(r["inviteId"]?.GetValue<string>(), out var inviteId) && _invites.Remove(inviteId, out var invite):
+                var accepted = r["accepted"]?.GetValue<bool>() ?? false;
+                Enroll(accepted ? invite.Tenant : null, "You declined the invitation from " + invite.Tenant.Name);
+                await invite.Tech.SendAsync(new EnrollResult(_settings.Id, accepted,
+                    accepted ? "The user accepted: now managed by " + invite.Tenant.Name : "The user declined the invitation"));
+                break;
             case "Feedback" when Guid.TryParse(r["sessionId"]?.GetValue<string>(), out var sid) && _surveys.Remove(sid):
                 // Kept beside the settings file, one JSON line per answered survey.
-                File.AppendAllText(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(AgentSettings.FilePath))!, "feedback.log"),
+                File.AppendAllText(AgentSettings.Beside("feedback.log")!,
                     JsonSerializer.Serialize(new { ts = DateTimeOffset.UtcNow, sessionId = sid, rating = r["rating"]?.GetValue<int>(), comment = r["comment"]?.GetValue<string>() }) + "\n");
                 break;
         }
@@ -131,13 +144,12 @@ sealed partial class Agent
     private void Registered() =>
         _tray.Emit("Registered", new { quick = _tenant is null, id = _settings.Id, enroll = _tenant is null, company = _tenant?.Name ?? "" });
 
-    private void Enroll(string code)
+    /// <summary>Joins the tenant, or tells the tray why not.</summary>
+    private void Enroll(TenantInfo? tenant, string refusal)
     {
-        var tenantId = _settings.EnrollCodes?.FirstOrDefault(c => string.Equals(c.Key, code, StringComparison.OrdinalIgnoreCase)).Value;
-        var tenant = _settings.Tenants?.FirstOrDefault(t => t.Id == tenantId);
         if (tenant is not null) _tenant = tenant;
         _tray.Emit("Enrollment", tenant is null
-            ? new { ok = false, message = "This enrolment code is not known", managed = _tenant is not null, company = _tenant?.Name ?? "" }
+            ? new { ok = false, message = refusal, managed = _tenant is not null, company = _tenant?.Name ?? "" }
             : new { ok = true, message = "This computer is now managed by " + tenant.Name, managed = true, company = tenant.Name });
     }
 
@@ -176,6 +188,20 @@ sealed partial class Agent
                 await End(s, es.Reason);
                 break;
             case EndSession: break;
+            case ListTenants: await tech.SendAsync(new TenantsMsg(_settings.Tenants ?? [])); break;
+            case InviteEnroll ie: await Invite(tech, ie); break;
+            case WakeClient w:
+                // The only computer behind the stand-in relay is this one, and it is awake.
+                await tech.SendAsync(w.MachineId == _settings.Id
+                    ? new WakeResult(w.MachineId, true, null, "this computer is online already")
+                    : new WakeResult(w.MachineId, false, null, "the stand-in relay knows no other computer to wake"));
+                break;
+            case UpdateClientNow u when u.MachineId == _settings.Id:
+                // No update server stands behind the stand-in: the check finds nothing newer.
+                await tech.SendAsync(new UpdateStatusMsg(u.MachineId, new ClientUpdateStatus(MachineFacts.Version, null, "UpToDate",
+                    "no update server behind the stand-in relay: nothing newer", "stable", DateTimeOffset.UtcNow)));
+                break;
+            case UpdateClientNow: await tech.SendAsync(new ErrorMsg("No computer with this id is connected")); break;
             default:
                 await tech.SendAsync(new ErrorMsg(m.GetType().Name + " is not answered by the stand-in relay"));
                 break;
@@ -204,6 +230,27 @@ sealed partial class Agent
         _tray.Asking = s.Id;
         _tray.Emit("Consent", new { sessionId = s.Id, techName = s.TechName, reason = rq.Reason, features = Describe(s.Features), recorded = false });
         Deadline(s, ConsentTime, EndReason.Timeout);
+    }
+
+    /// <summary>Asks the user on the tray; the answer (EnrollAnswer) goes back as EnrollResult.</summary>
+    private async Task Invite(TechConn tech, InviteEnroll ie)
+    {
+        var tenant = _settings.Tenants?.FirstOrDefault(t => t.Id == ie.TenantId);
+        if (ie.MachineId != _settings.Id || tenant is null)
+        {
+            await tech.SendAsync(new EnrollResult(ie.MachineId, false,
+                tenant is null ? "No such tenant" : "No computer with this id is connected"));
+            return;
+        }
+        var id = Guid.NewGuid();
+        _invites[id] = (tech, tenant);
+        _tray.Emit("EnrollInvite", new { inviteId = id, expiresAt = DateTimeOffset.UtcNow + InviteTime, company = tenant.Name, techName = tech.Name });
+        _ = Task.Run(async () =>
+        {
+            await Task.Delay(InviteTime);
+            await Locked(() => _invites.Remove(id) ? tech.SendAsync(new EnrollResult(ie.MachineId, false,
+                "The user did not answer the invitation in time")) : Task.CompletedTask);
+        });
     }
 
     /// <summary>Sends the agent's first share; the code (or password) must come within the code time.</summary>
@@ -236,8 +283,9 @@ sealed partial class Agent
         _tray.Asking = null;
         _help = null;
         History("session.started", s.TechName);
-        await s.Tech.SendAsync(new SessionStarted(s.Id, done.Confirm, s.TechName, _settings.Id));
-        await s.Send(new SessionFeatures(s.Features, s.Unattended));
+        // The technician account may run Windows Update wherever the PC's policy allows it.
+        await s.Tech.SendAsync(new SessionStarted(s.Id, done.Confirm, s.TechName, _settings.Id, s.Features.WindowsUpdate));
+        await Opened(s);
         _tray.Emit("Started", new { techName = s.TechName, unattended = s.Unattended, recorded = false, screen = s.Features.Screen, control = s.Features.Control });
     }
 
@@ -247,6 +295,7 @@ sealed partial class Agent
         if (_session == s) _session = null;
         if (_tray.Asking == s.Id) _tray.Asking = null;
         s.Deadline.Cancel();
+        s.Jobs.Cancel();
         await s.Tech.SendAsync(new SessionEnded(s.Id, reason));
         _tray.Emit("Ended", new { sessionId = s.Id, reason });
         if (reason == EndReason.Denied) History("consent.denied", s.TechName);

@@ -1,8 +1,10 @@
 /*
  * Stand-in for the relay server: a WebSocket endpoint at ws://127.0.0.1:<port>/hub/session. Text
  * frames carry JSON control messages, binary frames sealed envelopes. The relay signs technicians
- * in by token and hands everything about this machine's sessions to the Agent.
+ * in (by token, by a browser code or by passkey) and hands everything about this machine's sessions
+ * to the Agent. Its web side serves the browser sign-in page and the console's update manifests.
  */
+using System.Buffers.Text;
 using System.Net.WebSockets;
 using System.Security.Cryptography;
 using System.Text;
@@ -18,7 +20,12 @@ namespace QuareDor.Agent;
 
 sealed class Relay(AgentSettings settings, Agent agent)
 {
+    private static readonly TimeSpan CodeLife = TimeSpan.FromMinutes(5), SessionLife = TimeSpan.FromHours(12);
     private readonly List<TechConn> _techs = [];
+    /// <summary>Browser sign-in codes handed out, with the challenge the console's browser brought.</summary>
+    private readonly Dictionary<string, (string Challenge, DateTimeOffset Expires)> _codes = [];
+    /// <summary>Session tokens from TechSession, good for AuthTech until they expire.</summary>
+    private readonly Dictionary<string, DateTimeOffset> _sessions = [];
     private WebApplication? _app;
 
     public async Task StartAsync()
@@ -38,6 +45,22 @@ sealed class Relay(AgentSettings settings, Agent agent)
             lock (_techs) _techs.Remove(tech);
             await agent.OnTechGone(tech);
         });
+        // Where a real relay would ask the technician to sign in; the stand-in signs in the
+        // configured technician at once, and no one while no token is configured.
+        _app.MapGet("/admin/console-login", (int port, string state, string cc) =>
+        {
+            if (settings.TechToken.Length == 0)
+                return Results.Text("No technician sign-in is configured on the stand-in relay.", statusCode: 403);
+            if (port is < 1 or > 65535 || !Base64Url.IsValid(cc, out var n) || n != 32) return Results.BadRequest();
+            var code = Base64Url.EncodeToString(RandomNumberGenerator.GetBytes(32));
+            lock (_codes) _codes[code] = (cc, DateTimeOffset.UtcNow + CodeLife);
+            return Results.Redirect($"http://127.0.0.1:{port}/callback?state={Uri.EscapeDataString(state)}&code={code}");
+        });
+        // The console's release manifests ({channel}.json) and the releases they name.
+        _app.MapGet("/updates/console/{file}", (string file) =>
+            AgentSettings.Beside(settings.UpdatesFolder) is { } dir && file == Path.GetFileName(file) && File.Exists(Path.Combine(dir, file))
+                ? Results.File(Path.Combine(dir, file), file.EndsWith(".json") ? "application/json" : "application/octet-stream")
+                : Results.NotFound());
         await _app.StartAsync();
     }
 
@@ -56,27 +79,74 @@ sealed class Relay(AgentSettings settings, Agent agent)
 
     private async Task OnControl(TechConn tech, ControlMsg m)
     {
-        if (m is AuthTech auth)
+        switch (m)
         {
-            // An empty configured token signs no one in.
-            var ok = settings.TechToken.Length > 0 && CryptographicOperations.FixedTimeEquals(
-                Encoding.UTF8.GetBytes(auth.Token), Encoding.UTF8.GetBytes(settings.TechToken));
-            if (!ok)
-            {
-                await tech.SendAsync(new ErrorMsg("Sign-in refused: unknown technician token"));
-                await tech.CloseAsync(WebSocketCloseStatus.PolicyViolation);
+            case AuthTech a:
+                bool known;
+                lock (_sessions) known = _sessions.TryGetValue(a.Token, out var until) && until > DateTimeOffset.UtcNow;
+                await SignIn(tech, known || Same(a.Token, settings.TechToken), false, "unknown technician token");
                 return;
-            }
-            tech.Name = settings.TechName;
-            lock (_techs) _techs.Add(tech);
-            // There is no licence server behind this stand-in, and it says so.
-            await tech.SendAsync(new AuthOk(settings.TechName, new LicenseStatus("None", 0, 0, 0, default, false, false,
-                "No licence server: this is the QuareDor stand-in relay, which checks no licence.")));
-            return;
+            case AuthTechCode c:
+                // A code is used up by its first try; the verifier must hash to the browser's challenge.
+                (string Challenge, DateTimeOffset Expires) issued;
+                lock (_codes) known = _codes.Remove(c.Code, out issued);
+                await SignIn(tech, known && issued.Expires > DateTimeOffset.UtcNow
+                    && Same(Base64Url.EncodeToString(SHA256.HashData(Encoding.ASCII.GetBytes(c.Verifier))), issued.Challenge),
+                    true, "the browser sign-in code is unknown, used or not this console's");
+                return;
+            case PasskeyBegin:
+                tech.Passkey = Base64Url.EncodeToString(RandomNumberGenerator.GetBytes(32));
+                await tech.SendAsync(new PasskeyChallenge(tech.Passkey, $"127.0.0.1:{settings.Port}"));
+                return;
+            case AuthTechPasskey p:
+                // No credential store stands behind the stand-in: the answer must carry this
+                // socket's challenge, once.
+                var challenge = tech.Passkey;
+                tech.Passkey = null;
+                await SignIn(tech, challenge is not null && Carries(p.Credential, challenge), true,
+                    "the passkey answer does not carry this relay's challenge");
+                return;
         }
         if (tech.Name is null) { await tech.SendAsync(new ErrorMsg("Sign in first")); return; }
         if (m is ListAgents) await tech.SendAsync(new AgentsMsg([await agent.Info()]));
         else await agent.OnControl(tech, m);
+    }
+
+    /// <summary>AuthOk (and, for a browser or passkey sign-in, a session token), or Error and close.</summary>
+    private async Task SignIn(TechConn tech, bool ok, bool newSession, string why)
+    {
+        // An empty configured token signs no one in.
+        if (!ok || settings.TechToken.Length == 0)
+        {
+            await tech.SendAsync(new ErrorMsg("Sign-in refused: " + why));
+            await tech.CloseAsync(WebSocketCloseStatus.PolicyViolation);
+            return;
+        }
+        tech.Name = settings.TechName;
+        lock (_techs) _techs.Add(tech);
+        // There is no licence server behind this stand-in, and it says so.
+        await tech.SendAsync(new AuthOk(settings.TechName, new LicenseStatus("None", 0, 0, 0, default, false, false,
+            "No licence server: this is the QuareDor stand-in relay, which checks no licence.")));
+        if (!newSession) return;
+        var token = Base64Url.EncodeToString(RandomNumberGenerator.GetBytes(32));
+        var until = DateTimeOffset.UtcNow + SessionLife;
+        lock (_sessions) _sessions[token] = until;
+        await tech.SendAsync(new TechSession(token, until));
+    }
+
+    private static bool Same(string a, string b) =>
+        CryptographicOperations.FixedTimeEquals(Encoding.UTF8.GetBytes(a), Encoding.UTF8.GetBytes(b));
+
+    /// <summary>Whether the assertion's client data is a WebAuthn get for this challenge.</summary>
+    private static bool Carries(PasskeyAssertion a, string challenge)
+    {
+        try
+        {
+            using var doc = JsonDocument.Parse(Base64Url.DecodeFromChars(a.ClientDataJson));
+            var r = doc.RootElement;
+            return r.GetProperty("type").GetString() == "webauthn.get" && Same(r.GetProperty("challenge").GetString() ?? "", challenge);
+        }
+        catch (Exception ex) when (ex is FormatException or JsonException or KeyNotFoundException or InvalidOperationException) { return false; }
     }
 }
 
@@ -87,6 +157,9 @@ sealed class TechConn(WebSocket ws)
 
     /// <summary>The signed-in technician's name; null until AuthOk.</summary>
     public string? Name { get; set; }
+
+    /// <summary>The passkey challenge sent on this socket and not yet answered.</summary>
+    public string? Passkey { get; set; }
 
     public async Task RunAsync(Func<ControlMsg, Task> onControl, Func<Envelope, Task> onSealed)
     {

@@ -11,7 +11,8 @@ namespace QuareDor.Agent;
 
 /// <summary>
 /// The relay's port and technician sign-in, this machine's id and name, the folder files are
-/// served from, and the tenants with the enrolment codes that join them.
+/// served from, the tenants with the enrolment codes that join them, and the folder the console's
+/// update manifests are served from. Relative folders are taken beside the settings file.
 /// </summary>
 sealed record AgentSettings(
     int Port = 5000,
@@ -21,7 +22,8 @@ sealed record AgentSettings(
     string DisplayName = "",
     string FilesFolder = "",
     List<TenantInfo>? Tenants = null,
-    Dictionary<string, Guid>? EnrollCodes = null)
+    Dictionary<string, Guid>? EnrollCodes = null,
+    string UpdatesFolder = "")
 {
     public static string FilePath =>
         Environment.GetEnvironmentVariable("QUAREDOR_AGENT_SETTINGS") is { Length: > 0 } p
@@ -33,6 +35,10 @@ sealed record AgentSettings(
     /// <summary>The configured id, else nine digits derived from the machine name.</summary>
     public string Id => MachineId is { Length: > 0 } id ? id
         : (BitConverter.ToUInt32(SHA256.HashData(Encoding.UTF8.GetBytes(Environment.MachineName))) % 1_000_000_000).ToString("D9");
+
+    /// <summary>A path as given, or taken beside the settings file when relative; null when empty.</summary>
+    public static string? Beside(string path) => path.Length == 0 ? null
+        : Path.GetFullPath(path, Path.GetDirectoryName(Path.GetFullPath(FilePath))!);
 
     public string Name => DisplayName is { Length: > 0 } n ? n : Environment.MachineName;
 

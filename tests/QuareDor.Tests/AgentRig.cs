@@ -62,6 +62,9 @@ sealed class AgentRig : IAsyncDisposable
     private readonly List<Tech> _techs = [];
 
     public string Dir { get; } = Directory.CreateTempSubdirectory("qd-agent-").FullName;
+    /// <summary>The shared folder (filesFolder) and the console's update folder, beside the settings.</summary>
+    public string Files => Path.Combine(Dir, "files");
+    public string Updates => Path.Combine(Dir, "updates");
     public int Port { get; }
     public AgentCore Core { get; } = new();
     public Inbox<JsonObject> Tray { get; } = new();
@@ -76,11 +79,13 @@ sealed class AgentRig : IAsyncDisposable
         var tenant = Guid.NewGuid();
         File.WriteAllText(Path.Combine(Dir, "ca-agent.json"), JsonSerializer.Serialize(new
         {
-            port = Port, techToken = Token, techName = "Ann", machineId = MachineId, filesFolder = Dir,
+            port = Port, techToken = Token, techName = "Ann", machineId = MachineId, filesFolder = "files", updatesFolder = "updates",
             tenants = new[] { new { id = tenant, name = "Example IT" } },
             enrollCodes = new Dictionary<string, Guid> { [EnrollCode] = tenant },
         }));
         Core.Event += Tray.Add;
+        Directory.CreateDirectory(Files);
+        Directory.CreateDirectory(Updates);
     }
 
     /// <summary>Starts the agent and waits until it has registered with the tray.</summary>
@@ -103,11 +108,14 @@ sealed class AgentRig : IAsyncDisposable
         Tray.Next(e => Type(e) == type && (match?.Invoke(e) ?? true), type);
 
     /// <summary>A console that has sent its sign-in (AuthOk or Error follows).</summary>
-    public async Task<Tech> Connect(string token = Token)
+    public Task<Tech> Connect(string token = Token) => Open(c => c.ConnectAsync(Hub, token));
+
+    /// <summary>A console connected in its own way, closed with the rig.</summary>
+    public async Task<Tech> Open(Func<RelayClient, Task> connect)
     {
         var t = new Tech();
         _techs.Add(t);
-        await t.Client.ConnectAsync(Hub, token);
+        await connect(t.Client);
         return t;
     }
 
