@@ -1,0 +1,165 @@
+/*
+ * The console's lobby jobs end to end against the stand-in relay: browser sign-in (BrowserLogin and
+ * RelayClient), passkey sign-in, wake, client update, tenants and enrolment invitations (with the
+ * tray's AgentCore answering), and the console's own update (Updater) from the relay's web side.
+ */
+using System.Net.WebSockets;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+using QuareDor.Console.Protocol;
+using QuareDor.Console.Services;
+using Xunit;
+
+namespace QuareDor.Tests;
+
+/// <summary>
+/// Stands in for the desktop's opener (xdg-open on PATH), which Process.Start uses for a URL or a
+/// document: it only notes what it was asked to open, so a test can play the browser itself.
+/// </summary>
+static class Opener
+{
+    private static readonly string Log = Install();
+
+    private static string Install()
+    {
+        var dir = Directory.CreateTempSubdirectory("qd-opener-").FullName;
+        var script = Path.Combine(dir, "xdg-open");
+        File.WriteAllText(script, $"#!/bin/sh\nprintf '%s\\n' \"$1\" >> '{dir}/opened.txt'\n");
+        File.SetUnixFileMode(script, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        Environment.SetEnvironmentVariable("PATH", dir + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+        return Path.Combine(dir, "opened.txt");
+    }
+
+    /// <summary>Installs the opener; off Linux there is none to stand in for.</summary>
+    public static bool Ready => OperatingSystem.IsLinux() && Log.Length > 0;
+
+    public static async Task<string> Opened(Func<string, bool> match)
+    {
+        for (var i = 0; i < 150; i++, await Task.Delay(100))
+            if (File.Exists(Log) && File.ReadAllLines(Log).FirstOrDefault(match) is { } line) return line;
+        throw new TimeoutException("Nothing was opened");
+    }
+}
+
+public class AgentLobbyTests
+{
+    [Fact]
+    public async Task BrowserSignIn_TakesOnlyTheCallbackWithItsState_AndTheCodeOnlyWithItsVerifier()
+    {
+        if (!Opener.Ready) return;
+        await using var rig = await AgentRig.Start();
+        var signIn = BrowserLogin.SignInAsync(rig.Hub.ToString(), CancellationToken.None);
+        var login = await Opener.Opened(u => u.Contains($":{rig.Port}/admin/console-login?"));
+        using var browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(15) };
+        var callback = (await browser.GetAsync(login)).Headers.Location!.ToString();
+        Assert.Contains("Waiting", await browser.GetStringAsync(Regex.Replace(callback, "state=[^&]*", "state=another")));
+        Assert.Contains("Signed in", await browser.GetStringAsync(callback));
+        var result = await signIn.WaitAsync(TimeSpan.FromSeconds(15));
+
+        // Another code for the same challenge, with a verifier that does not hash to it.
+        var other = Regex.Match((await browser.GetAsync(login)).Headers.Location!.Query, "code=([^&]*)").Groups[1].Value;
+        var refused = await rig.Open(c => c.ConnectCodeAsync(rig.Hub, other, new string('A', 43)));
+        Assert.StartsWith("Sign-in refused", (await refused.Control.Next<ErrorMsg>()).Message);
+
+        var t = await rig.Open(c => c.ConnectCodeAsync(rig.Hub, result.Code, result.Verifier));
+        await t.Control.Next<AuthOk>();
+        var session = await t.Control.Next<TechSession>();
+        var again = await rig.Connect(session.Token);
+        Assert.Equal("Ann", (await again.Control.Next<AuthOk>()).TechName);
+    }
+
+    [Fact]
+    public async Task PasskeySignIn_IsAcceptedWhenTheClientDataCarriesTheChallenge()
+    {
+        await using var rig = await AgentRig.Start();
+        // The console's own path gets the challenge; signing it needs Windows' WebAuthn.
+        var console = await rig.Open(_ => Task.CompletedTask);
+        await Assert.ThrowsAsync<PlatformNotSupportedException>(() => console.Client.ConnectPasskeyAsync(rig.Hub, 0));
+
+        // The same messages over a plain socket, the assertion built with the console's Passkey helpers.
+        async Task<ControlMsg> Answer(Func<string, string> signed)
+        {
+            using var ws = new ClientWebSocket();
+            using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(15));
+            await ws.ConnectAsync(rig.Hub, cts.Token);
+            async Task Send(ControlMsg m) =>
+                await ws.SendAsync(JsonSerializer.SerializeToUtf8Bytes(m, Json.Options), WebSocketMessageType.Text, true, cts.Token);
+            async Task<ControlMsg> Receive()
+            {
+                var buf = new byte[64 * 1024];
+                var r = await ws.ReceiveAsync(buf, cts.Token);
+                return JsonSerializer.Deserialize<ControlMsg>(buf.AsSpan(0, r.Count), Json.Options)!;
+            }
+            await Send(new PasskeyBegin());
+            var ch = Assert.IsType<PasskeyChallenge>(await Receive());
+            Assert.True(Passkey.PlausibleRpId(ch.RpId));
+            await Send(new AuthTechPasskey(Passkey.Assertion([1, 2], Passkey.ClientDataJson(signed(ch.Challenge), ch.RpId), [3], [4], [])));
+            var reply = await Receive();
+            if (reply is AuthOk) Assert.IsType<TechSession>(await Receive());
+            return reply;
+        }
+        Assert.StartsWith("Sign-in refused", Assert.IsType<ErrorMsg>(await Answer(_ => Passkey.B64Url(new byte[32]))).Message);
+        Assert.Equal("Ann", Assert.IsType<AuthOk>(await Answer(c => c)).TechName);
+    }
+
+    [Fact]
+    public async Task WakeUpdateAndTenants_AreAnsweredForThisMachine()
+    {
+        await using var rig = await AgentRig.Start();
+        var t = await rig.SignIn();
+        await t.Client.SendAsync(new WakeClient(AgentRig.MachineId));
+        Assert.True((await t.Control.Next<WakeResult>()).Ok);
+        await t.Client.SendAsync(new WakeClient("000000000"));
+        Assert.False((await t.Control.Next<WakeResult>()).Ok);
+        await t.Client.SendAsync(new UpdateClientNow(AgentRig.MachineId));
+        var update = await t.Control.Next<UpdateStatusMsg>();
+        Assert.Equal((AgentRig.MachineId, "1.0.0"), (update.MachineId, update.Status.Current));
+        await t.Client.SendAsync(new ListTenants());
+        Assert.Equal("Example IT", Assert.Single((await t.Control.Next<TenantsMsg>()).Tenants).Name);
+    }
+
+    [Fact]
+    public async Task EnrolmentInvite_GoesToTheTray_AndItsAnswerBackToTheConsole()
+    {
+        await using var rig = await AgentRig.Start();
+        var t = await rig.SignIn();
+        await t.Client.SendAsync(new ListTenants());
+        var tenant = (await t.Control.Next<TenantsMsg>()).Tenants[0];
+        await t.Client.SendAsync(new InviteEnroll(AgentRig.MachineId, Guid.NewGuid()));
+        Assert.False((await t.Control.Next<EnrollResult>()).Accepted);
+
+        foreach (var accept in new[] { false, true })
+        {
+            await t.Client.SendAsync(new InviteEnroll(AgentRig.MachineId, tenant.Id));
+            var invite = await rig.Event("EnrollInvite");
+            Assert.Equal((tenant.Name, "Ann"), (invite["company"]!.GetValue<string>(), invite["techName"]!.GetValue<string>()));
+            await rig.Core.EnrollAnswer(Guid.Parse(invite["inviteId"]!.GetValue<string>()), accept);
+            Assert.Equal(accept, (await t.Control.Next<EnrollResult>()).Accepted);
+            var enrolled = await rig.Event("Enrollment");
+            Assert.Equal((accept, accept), (enrolled["ok"]!.GetValue<bool>(), enrolled["managed"]!.GetValue<bool>()));
+        }
+        await t.Client.SendAsync(new ListAgents());
+        Assert.Equal(tenant.Name, (await t.Control.Next<AgentsMsg>()).Agents[0].Tenant);
+    }
+
+    [Fact]
+    public async Task ConsoleUpdate_IsCheckedAndInstalledFromTheRelaysUpdateFolder()
+    {
+        if (!Opener.Ready) return;
+        await using var rig = await AgentRig.Start();
+        var release = "the new console"u8.ToArray();
+        File.WriteAllBytes(Path.Combine(rig.Updates, "QuareDor.Console-99.0.0.exe"), release);
+        File.WriteAllText(Path.Combine(rig.Updates, "stable.json"), JsonSerializer.Serialize(new
+        {
+            version = "99.0.0", url = "QuareDor.Console-99.0.0.exe",
+            sha256 = Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(release)),
+        }));
+        var hub = rig.Hub.ToString();
+        var m = (await Updater.CheckAsync(hub, "stable"))!;
+        Assert.Equal($"{Updater.HttpBase(hub)}/updates/console/QuareDor.Console-99.0.0.exe", m.Url);
+        await Updater.InstallAsync(m);
+        var installer = await Opener.Opened(p => p.EndsWith("QuareDor.Console-99.0.0.exe") && p.Contains("quaredor-update-"));
+        Assert.Equal(release, File.ReadAllBytes(installer));
+        await Assert.ThrowsAsync<HttpRequestException>(() => Updater.CheckAsync(hub, "beta"));
+    }
+}
