@@ -38,7 +38,7 @@ sealed record AgentSettings(
 
     /// <summary>A path as given, or taken beside the settings file when relative; null when empty.</summary>
     public static string? Beside(string path) => path.Length == 0 ? null
-        : Path.GetFullPath(path, Path.GetDirectoryName(Path.GetFullPath(FilePath))!);
+        : Path.TrimEndingDirectorySeparator(Path.GetFullPath(path, Path.GetDirectoryName(Path.GetFullPath(FilePath))!));
 
     public string Name => DisplayName is { Length: > 0 } n ? n : Environment.MachineName;
 

@@ -155,11 +155,12 @@ public class AgentLobbyTests
             sha256 = Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(release)),
         }));
         var hub = rig.Hub.ToString();
-        var m = (await Updater.CheckAsync(hub, "stable"))!;
+        var wait = TimeSpan.FromSeconds(15);
+        var m = (await Updater.CheckAsync(hub, "stable").WaitAsync(wait))!;
         Assert.Equal($"{Updater.HttpBase(hub)}/updates/console/QuareDor.Console-99.0.0.exe", m.Url);
-        await Updater.InstallAsync(m);
+        await Updater.InstallAsync(m).WaitAsync(wait);
         var installer = await Opener.Opened(p => p.EndsWith("QuareDor.Console-99.0.0.exe") && p.Contains("quaredor-update-"));
         Assert.Equal(release, File.ReadAllBytes(installer));
-        await Assert.ThrowsAsync<HttpRequestException>(() => Updater.CheckAsync(hub, "beta"));
+        await Assert.ThrowsAsync<HttpRequestException>(() => Updater.CheckAsync(hub, "beta").WaitAsync(wait));
     }
 }
