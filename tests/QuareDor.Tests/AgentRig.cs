@@ -129,12 +129,18 @@ sealed class AgentRig : IAsyncDisposable
     public Task Request(Tech t, bool unattended = false, Features? features = null) =>
         t.Client.SendAsync(new RequestSession(MachineId, "Printer", unattended, features));
 
-    /// <summary>An attended session: consent accepted on the tray, the shown code typed in.</summary>
-    public async Task<Guid> Attended(Tech t, Features? features = null)
+    /// <summary>An attended request put to the user: its session id and the tray's Consent event.</summary>
+    public async Task<(Guid Sid, JsonObject Consent)> Pending(Tech t, Features? features = null)
     {
         await Request(t, false, features);
         var sid = (await t.Control.Next<SessionPending>()).SessionId;
-        await Event("Consent");
+        return (sid, await Event("Consent"));
+    }
+
+    /// <summary>An attended session: consent accepted on the tray, the shown code typed in.</summary>
+    public async Task<Guid> Attended(Tech t, Features? features = null)
+    {
+        var (sid, _) = await Pending(t, features);
         await Core.Accept(sid);
         var code = (await Event("Code"))["code"]!.GetValue<string>();
         await t.Control.Next<AwaitingCode>();

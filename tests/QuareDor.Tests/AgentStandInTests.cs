@@ -56,9 +56,7 @@ public class AgentStandInTests
         await rig.Core.SetPolicy(new FeaturePolicy { Rdp = false });
         Assert.False((await rig.Event("PolicyResult"))["policy"]!["rdp"]!.GetValue<bool>());
         var t = await rig.SignIn();
-        await rig.Request(t);
-        var sid = (await t.Control.Next<SessionPending>()).SessionId;
-        var consent = await rig.Event("Consent");
+        var (sid, consent) = await rig.Pending(t);
         Assert.Equal(sid, Guid.Parse(Get<string>(consent, "sessionId")));
         Assert.DoesNotContain(consent["features"]!.AsArray(), f => f!.GetValue<string>().Contains("Remote Desktop"));
 
@@ -86,9 +84,7 @@ public class AgentStandInTests
     {
         await using var rig = await AgentRig.Start();
         var t = await rig.SignIn();
-        await rig.Request(t);
-        var sid = (await t.Control.Next<SessionPending>()).SessionId;
-        await rig.Event("Consent");
+        var (sid, _) = await rig.Pending(t);
         await rig.Core.Deny(sid);
         Assert.Equal(EndReason.Denied, (await t.Control.Next<SessionEnded>()).Reason);
         Assert.Equal("Denied", Get<string>(await rig.Event("Ended"), "reason"));
@@ -99,9 +95,7 @@ public class AgentStandInTests
     {
         await using var rig = await AgentRig.Start();
         var t = await rig.SignIn();
-        await rig.Request(t);
-        var sid = (await t.Control.Next<SessionPending>()).SessionId;
-        await rig.Event("Consent");
+        var (sid, _) = await rig.Pending(t);
         await rig.Core.Accept(sid);
         var code = Get<string>(await rig.Event("Code"), "code");
         await t.Control.Next<AwaitingCode>();
