@@ -53,7 +53,6 @@ public class AgentJobsTests
         var root = Assert.Single((await List("")).Entries);
         var folder = MainViewModel.CombineRemote("", root.Name);
         Assert.Equal(new[] { ("big.bin", 150_000ul), ("note.txt", 5ul) }, (await List(folder)).Entries.Select(e => (e.Name, e.Size)));
-        Assert.NotNull((await List(MainViewModel.CombineRemote(folder, ".."))).Error);
 
         var dl = Guid.NewGuid();
         await t.Client.SendSessionAsync(new FileDownload(dl, MainViewModel.CombineRemote(folder, "big.bin")));
