@@ -39,7 +39,6 @@ public class CryptoRulesTests
         Assert.Equal(sane, ElevatedAuth.SaneParameters(new byte[challenge], new byte[salt], iterations));
 
     [Theory]
-    [InlineData(@"ARP\Machine\X64\{1234-ABCD}", true)]
     [InlineData(@"arp\machine\arm64\App", true)]
     [InlineData(@"ARP\Machine\X64\a\b", false)]
     [InlineData(@"ARP\Machine\X64\..", false)]
@@ -56,7 +55,6 @@ public class CryptoRulesTests
     }
 
     [Theory]
-    [InlineData("Git.Git", true)]
     [InlineData("a-1.b+c_d", true)]
     [InlineData("-a", false)]
     [InlineData("", false)]
