@@ -180,7 +180,7 @@ public sealed class MonitorWindow : Window
         var (x, y) = ToRemote(e);
         if (_lastPointer is (int lx, int ly) && lx == x && ly == y) return;
         _lastPointer = (x, y);
-        _vm.SendInputAsync(new InputEvent(InputKind.MouseMove, x, y, 0, 0, 0, false));
+        _vm.SendInputAsync(new InputEvent(InputKind.MouseMove, x, y));
     }
 
     private void OnPointerPressed(object sender, PointerRoutedEventArgs e)
@@ -191,7 +191,7 @@ public sealed class MonitorWindow : Window
         // clamps those outside points.
         _canvas.CapturePointer(e.Pointer);
         var (x, y) = ToRemote(e);
-        _vm.SendInputAsync(new InputEvent(InputKind.MouseDown, x, y, ButtonOf(e), 0, 0, false));
+        _vm.SendInputAsync(new InputEvent(InputKind.MouseDown, x, y, ButtonOf(e)));
         e.Handled = true;
     }
 
@@ -201,7 +201,7 @@ public sealed class MonitorWindow : Window
         _canvas.ReleasePointerCapture(e.Pointer);
         if (_fullW == 0) return;
         var (x, y) = ToRemote(e);
-        _vm.SendInputAsync(new InputEvent(InputKind.MouseUp, x, y, ButtonOf(e), 0, 0, false));
+        _vm.SendInputAsync(new InputEvent(InputKind.MouseUp, x, y, ButtonOf(e)));
         e.Handled = true;
     }
 
@@ -210,7 +210,7 @@ public sealed class MonitorWindow : Window
         if (_fullW == 0) return;
         var delta = e.GetCurrentPoint(_canvas).Properties.MouseWheelDelta;
         // Wheel events carry only the delta, with no position.
-        _vm.SendInputAsync(new InputEvent(InputKind.Wheel, 0, 0, 0, delta, 0, false));
+        _vm.SendInputAsync(new InputEvent(InputKind.Wheel, 0, 0, 0, Delta: delta));
         e.Handled = true;
     }
 
@@ -220,14 +220,14 @@ public sealed class MonitorWindow : Window
         if (_vm.Phase != ViewModels.Phase.Session) return;
         // Auto-repeat adds no new entry to the set, but each repeat is still sent as a key-down.
         _keysDown.Add((ushort)e.Key);
-        _vm.SendInputAsync(new InputEvent(InputKind.Key, 0, 0, 0, 0, (ushort)e.Key, false));
+        _vm.SendInputAsync(new InputEvent(InputKind.Key, 0, 0, 0, VirtualKey: (ushort)e.Key));
         e.Handled = true; // keep Tab / Alt / Ctrl away from the WinUI focus machinery
     }
 
     private void OnKeyUp(object sender, KeyRoutedEventArgs e)
     {
         if (!_keysDown.Remove((ushort)e.Key)) return;
-        _vm.SendInputAsync(new InputEvent(InputKind.Key, 0, 0, 0, 0, (ushort)e.Key, true));
+        _vm.SendInputAsync(new InputEvent(InputKind.Key, 0, 0, 0, VirtualKey: (ushort)e.Key, KeyUp: true));
         e.Handled = true;
     }
 
@@ -235,7 +235,7 @@ public sealed class MonitorWindow : Window
     private void ReleaseAllKeys()
     {
         foreach (var vk in _keysDown)
-            _vm.SendInputAsync(new InputEvent(InputKind.Key, 0, 0, 0, 0, vk, true));
+            _vm.SendInputAsync(new InputEvent(InputKind.Key, 0, 0, 0, VirtualKey: vk, KeyUp: true));
         _keysDown.Clear();
     }
 
