@@ -22,7 +22,7 @@ namespace QuareDor.Console;
 public sealed partial class MainWindow
 {
     /// <summary>Asks for the remote PC's unattended password; null when cancelled.</summary>
-    private async System.Threading.Tasks.Task<string?> AskAdminPasswordAsync(string? packageId)
+    private async System.Threading.Tasks.Task<string?> AskAdminPasswordAsync(string packageId)
     {
         // The password stays masked while typed and is read from the box only after the dialog
         // closes.
@@ -151,7 +151,7 @@ public sealed partial class MainWindow
     /// Turns dropped files into uploads to <paramref name="remoteDir"/>.
     /// Folders are not uploaded.
     /// </summary>
-    private async System.Threading.Tasks.Task FilesDroppedAsync(DragEventArgs e, string? remoteDir)
+    private async System.Threading.Tasks.Task FilesDroppedAsync(DragEventArgs e, string remoteDir)
     {
         if (!e.DataView.Contains(StandardDataFormats.StorageItems)) return;
 

@@ -51,7 +51,7 @@ public sealed partial class MainWindow : Window
     private bool _screenPumping;
     private bool _diagManage;
     private ScreenInfo? _lastInfo;
-    private List<MonitorRect>? _openedLayout = new();
+    private List<MonitorRect> _openedLayout = new();
     /// <summary>
     /// Holds the fingerprint of the untrusted certificate last prompted for; OnVmChanged compares
     /// against it so the same fingerprint does not reopen the prompt.

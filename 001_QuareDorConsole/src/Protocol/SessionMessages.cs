@@ -41,7 +41,7 @@ namespace QuareDor.Console.Protocol
     /// <summary>
     /// A null Error is a normal close; text says why the tunnel could not be kept open.
     /// </summary>
-    public sealed record TunnelClose(uint TunnelId, string? Error = null) : SessionMsg;
+    public sealed record TunnelClose(uint TunnelId, string? Error) : SessionMsg;
 
     /// <summary>Text to be typed on the controlled machine.</summary>
     public sealed record TypeText(string Text) : SessionMsg;

@@ -126,7 +126,7 @@ public sealed class RelayClient : IAsyncDisposable
         target = string.IsNullOrWhiteSpace(target) ? null : target.Trim();
         // A second call with the same target returns the existing address and starts no new accept
         // loop.
-        if (_rdpListener is not null && _rdpTarget == target) return _rdpListener.LocalEndpoint.ToString()!;
+        if (_rdpListener is not null && _rdpTarget == target) return _rdpListener.LocalEndpoint.ToString();
         // A different target replaces the listener; the old accept loop then sees the new
         // reference and exits.
         _rdpListener?.Stop();
@@ -190,7 +190,7 @@ public sealed class RelayClient : IAsyncDisposable
                 });
             }
         });
-        return _rdpListener.LocalEndpoint.ToString()!;
+        return _rdpListener.LocalEndpoint.ToString();
     }
 
     /// <summary>
