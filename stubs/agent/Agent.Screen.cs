@@ -1,10 +1,11 @@
 /*
- * Stand-in agent's screen. A stand-in captures no desktop, so a generated test picture stands in
- * for this PC's one monitor: a colour ramp with a white square that moves one step each frame. It
- * goes out as JPEG tiles that ImageSharp encodes: the whole picture first and after a quality or
- * monitor change, else only the tiles the square left and entered. Each frame waits for the
- * console's FrameAck of the one before and for the frame rate of the last SetQuality. Input and
- * typed text are taken and go nowhere; the pointer is always an arrow.
+ * Stand-in agent's screen. A stand-in captures no desktop, so a generated test desktop stands in
+ * for this PC's: two screens side by side, each a colour ramp (the second in other tones) with a
+ * white square that moves one step each frame. The first screen, another one or the whole desktop
+ * (SelectMonitor) goes out as JPEG tiles that ImageSharp encodes: the whole picture first and after
+ * a quality or screen change, else only the tiles the squares left and entered. Each frame waits
+ * for the console's FrameAck of the one before and for the frame rate of the last SetQuality.
+ * Input and typed text are taken and go nowhere; the pointer is always an arrow.
  */
 using System.Diagnostics;
 using QuareDor.Console.Protocol;
@@ -14,36 +15,47 @@ using SixLabors.ImageSharp.PixelFormats;
 
 namespace QuareDor.Agent;
 
-/// <summary>The session's picture stream: quality, frame rate and the acknowledged frames.</summary>
+/// <summary>The session's picture stream: the screen shown, quality, frame rate and the acknowledged frames.</summary>
 sealed class TestScreen
 {
-    public const int Width = 1280, Height = 720, TileSize = 256, Box = 64, BoxY = (Height - Box) / 2;
+    public const int Width = 1280, Height = 720, Screens = 2, TileSize = 256, Box = 64, BoxY = (Height - Box) / 2;
+    /// <summary>The index the console's "All" asks for: the whole desktop.</summary>
+    public const uint Desktop = uint.MaxValue;
     public SemaphoreSlim Acks { get; } = new(0);
     public int Quality { get; set; } = 70;
     public int Fps { get; set; } = 30;
     /// <summary>Set when the next frame must carry the whole picture.</summary>
     public bool Full { get; set; } = true;
+    /// <summary>The screen the console asked for last; the frame loop takes it up.</summary>
+    public uint Asked { get; set; }
 
-    public static ScreenInfo Info => new(Width, Height, 0, 1, [new MonitorRect(0, 0, Width, Height)]);
+    /// <summary>The streamed screen's width and left edge on the desktop.</summary>
+    private static (int Width, int Left) Span(uint monitor) => monitor == Desktop ? (Screens * Width, 0) : (Width, (int)monitor * Width);
 
-    /// <summary>Every tile, in rows.</summary>
-    public static IEnumerable<(int X, int Y)> All =>
+    public static ScreenInfo Info(uint monitor) => new((uint)Span(monitor).Width, Height, monitor, Screens,
+        [.. Enumerable.Range(0, Screens).Select(i => new MonitorRect((uint)(i * Width), 0, Width, Height))]);
+
+    /// <summary>Every tile of the streamed picture, in rows.</summary>
+    public static IEnumerable<(int X, int Y)> All(uint monitor) =>
         from y in Enumerable.Range(0, (Height + TileSize - 1) / TileSize)
-        from x in Enumerable.Range(0, (Width + TileSize - 1) / TileSize)
+        from x in Enumerable.Range(0, (Span(monitor).Width + TileSize - 1) / TileSize)
         select (x * TileSize, y * TileSize);
 
-    /// <summary>The tile that holds the square at this step.</summary>
-    public static (int X, int Y) TileOf(int step) => (step * Box / TileSize * TileSize, BoxY / TileSize * TileSize);
+    /// <summary>The tiles that hold the squares at this step, one on each streamed screen.</summary>
+    public static IEnumerable<(int X, int Y)> TilesOf(uint monitor, int step) =>
+        from left in Enumerable.Range(0, Span(monitor).Width / Width)
+        select (left * Width + step * Box / TileSize * TileSize, BoxY / TileSize * TileSize);
 
-    public static Image<Rgb24> Draw((int X, int Y) at, int step)
+    public static Image<Rgb24> Draw(uint monitor, (int X, int Y) at, int step)
     {
-        var img = new Image<Rgb24>(Math.Min(TileSize, Width - at.X), Math.Min(TileSize, Height - at.Y));
+        var (width, left) = Span(monitor);
+        var img = new Image<Rgb24>(Math.Min(TileSize, width - at.X), Math.Min(TileSize, Height - at.Y));
         for (var y = 0; y < img.Height; y++)
             for (var x = 0; x < img.Width; x++)
             {
-                int px = at.X + x, py = at.Y + y;
+                int dx = left + at.X + x, px = dx % Width, py = at.Y + y;
                 img[x, y] = px / Box == step && py >= BoxY && py < BoxY + Box ? new Rgb24(255, 255, 255)
-                    : new Rgb24((byte)(px * 255 / Width), (byte)(py * 255 / Height), 128);
+                    : new Rgb24((byte)(px * 255 / Width), (byte)(py * 255 / Height), dx < Width ? (byte)128 : (byte)224);
             }
         return img;
     }
@@ -59,9 +71,9 @@ sealed partial class Agent
             case SetQuality q when s.Screen is { } sc:
                 (sc.Quality, sc.Fps, sc.Full) = (q.JpegQuality, q.Fps, true);
                 break;
-            case SelectMonitor when s.Screen is { } sc:
-                // There is one monitor: any choice shows it.
-                await s.Send(TestScreen.Info);
+            case SelectMonitor sm when s.Screen is { } sc:
+                // A screen past the last one shows the whole desktop, as "All" does.
+                sc.Asked = sm.Index < TestScreen.Screens ? sm.Index : TestScreen.Desktop;
                 sc.Full = true;
                 break;
             case CursorShape: await s.Send(new CursorShape(CursorKind.Arrow)); break;
@@ -76,19 +88,25 @@ sealed partial class Agent
         {
             try
             {
-                await s.Send(TestScreen.Info);
                 uint rtt = 0;
+                uint? shown = null;
                 for (var (frameNo, step, last) = (1ul, 0, 0); ; frameNo++, last = step, step = (step + 1) % (TestScreen.Width / TestScreen.Box))
                 {
                     var full = sc.Full;
                     sc.Full = false;
-                    var at = full ? TestScreen.All.ToList() : new[] { TestScreen.TileOf(last), TestScreen.TileOf(step) }.Distinct().ToList();
+                    // A new choice of screen goes out before the first frame that shows it.
+                    var monitor = sc.Asked;
+                    var changed = monitor != shown;
+                    shown = monitor;
+                    if (changed) await s.Send(TestScreen.Info(monitor));
+                    var at = full || changed ? TestScreen.All(monitor).ToList()
+                        : TestScreen.TilesOf(monitor, last).Concat(TestScreen.TilesOf(monitor, step)).Distinct().ToList();
                     var (draw, encode) = (new Stopwatch(), new Stopwatch());
                     var tiles = new List<Tile>();
                     foreach (var a in at)
                     {
                         draw.Start();
-                        using var img = TestScreen.Draw(a, step);
+                        using var img = TestScreen.Draw(monitor, a, step);
                         draw.Stop();
                         encode.Start();
                         using var jpeg = new MemoryStream();

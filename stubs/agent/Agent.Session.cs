@@ -47,6 +47,8 @@ sealed partial class Agent
             !s.Features.Commands ? "commands are turned off for this session"
             : _unattended is null ? "no unattended password is set on this PC" : null));
         await s.Send(new Extras(false, false, true));
+        // Without control the console is view-only from the start, as the tray's toggle makes it.
+        if (!s.Features.Control) await s.Send(new ControlMode(true));
         if (s.Features.Screen) StartScreen(s);
     }
 }

@@ -1,15 +1,21 @@
 /*
  * Stand-in for the agent of this one machine: its real state (feature policy, command and
- * unattended passwords, enrolment, help request, history) and the life of a session, from the
- * console's RequestSession through consent, the code and SPAKE2 to its end. The tray program's
- * requests (or this program's own console) and the relay's control messages all land here; one
- * gate runs them one at a time.
+ * unattended passwords, enrolment, help request, history, the relay certificates it trusts) and
+ * the life of a session, from the console's RequestSession through consent, the code and SPAKE2 to
+ * its end. The tray program's requests (or this program's own console) and the relay's control
+ * messages all land here; one gate runs them one at a time.
  */
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Security;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
+using System.Security.Authentication;
 using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using QuareDor.Console.Protocol;
+using QuareDor.Console.Services;
 
 namespace QuareDor.Agent;
 
@@ -35,6 +41,9 @@ sealed partial class Agent
     private DateTimeOffset _lockedUntil;
     /// <summary>Enrolment invitations the tray has not answered yet.</summary>
     private readonly Dictionary<Guid, (TechConn Tech, TenantInfo Tenant)> _invites = [];
+    /// <summary>The relay certificates the tray trusted (TrustCert); none at start.</summary>
+    private CertTrust _trust = new();
+    private bool _connected;
 
     public Agent(AgentSettings settings, Tray tray)
     {
@@ -46,11 +55,11 @@ sealed partial class Agent
     public Relay Relay { get; }
 
     /// <summary>What the tray learns at start-up.</summary>
-    public Task Started() => Locked(() =>
+    public Task Started() => Locked(async () =>
     {
+        await Connect();
         Hello();
-        Registered();
-        return Task.CompletedTask;
+        Attached();
     });
 
     public async Task<AgentInfo> Info()
@@ -59,7 +68,7 @@ sealed partial class Agent
         try
         {
             return new AgentInfo(_settings.Id, _settings.Name, RuntimeInformation.OSDescription, MachineFacts.Version,
-                _session is not null, true, DateTimeOffset.UtcNow, _tenant?.Name, _help,
+                _session is not null, _connected, DateTimeOffset.UtcNow, _tenant?.Name, _help,
                 Inventory: MachineFacts.Inventory(), Quick: _tenant is null);
         }
         finally { _gate.Release(); }
@@ -74,7 +83,12 @@ sealed partial class Agent
         switch (r["type"]?.GetValue<string>())
         {
             case "Status": Hello(); break;
-            case "TrustCert": Connection(); break;
+            case "TrustCert":
+                _trust = CertTrust.Parse(string.Join("\n", r["entries"]?.AsArray().Select(e => e?.GetValue<string>()) ?? []), out _);
+                await Connect();
+                Connection();
+                Attached();
+                break;
             case "Accept" when s is { State: SessionState.Consent } && IsFor(s):
                 s.Code = RandomNumberGenerator.GetInt32(100_000).ToString("D5");
                 var expires = await AwaitCode(s, null);
@@ -133,13 +147,54 @@ sealed partial class Agent
         {
             machineId = _settings.Id, version = MachineFacts.Version, serverUrl = _settings.HubUrl,
             commandPasswordSet = _commandPw is not null, unattendedSet = _unattended is not null, policy = _policy,
-            quick = _tenant is null, company = _tenant?.Name ?? "", history = _history,
+            quick = _tenant is null, company = _tenant?.Name ?? "", history = _history, branding = _settings.Branding,
         });
         Connection();
     }
 
-    private void Connection() =>
-        _tray.Emit("Connection", new { connected = true, detail = "Stand-in relay at " + _settings.HubUrl });
+    private void Connection() => _tray.Emit("Connection", new
+    {
+        connected = _connected,
+        detail = _connected ? "Stand-in relay at " + _settings.HubUrl : _trust.LastError ?? "Not connected to " + _settings.HubUrl,
+    });
+
+    /// <summary>
+    /// Connects to the relay the way a real agent does: over TLS the relay's certificate must pass
+    /// the entries the tray trusted, and while none matches this PC stays unconnected.
+    /// </summary>
+    private async Task Connect()
+    {
+        if (!_settings.Tls) { _connected = true; return; }
+        using var tcp = new TcpClient();
+        await tcp.ConnectAsync(IPAddress.Loopback, _settings.Port);
+        await using var tls = new SslStream(tcp.GetStream());
+        try
+        {
+            await tls.AuthenticateAsClientAsync(new SslClientAuthenticationOptions
+            {
+                TargetHost = "127.0.0.1", RemoteCertificateValidationCallback = _trust.Validate,
+            });
+            _connected = true;
+        }
+        catch (AuthenticationException) { _connected = false; }
+    }
+
+    /// <summary>Once connected the relay registers this PC and hands on its brand; until then the tray is asked to trust the relay.</summary>
+    private void Attached()
+    {
+        if (!_connected)
+        {
+            if (_trust.LastUntrusted is { } u)
+                _tray.Emit("Untrusted", new
+                {
+                    server = _settings.HubUrl, fingerprint = u.Fingerprint, fingerprintGrouped = u.Grouped, subject = u.Subject,
+                    issuer = u.Issuer, previous = u.Previous, trustEntries = u.TrustEntries,
+                });
+            return;
+        }
+        Registered();
+        if (_settings.Branding is { } b) _tray.Emit("Branding", new { branding = b });
+    }
 
     private void Registered() =>
         _tray.Emit("Registered", new { quick = _tenant is null, id = _settings.Id, enroll = _tenant is null, company = _tenant?.Name ?? "" });
@@ -190,12 +245,7 @@ sealed partial class Agent
             case EndSession: break;
             case ListTenants: await tech.SendAsync(new TenantsMsg(_settings.Tenants ?? [])); break;
             case InviteEnroll ie: await Invite(tech, ie); break;
-            case WakeClient w:
-                // The only computer behind the stand-in relay is this one, and it is awake.
-                await tech.SendAsync(w.MachineId == _settings.Id
-                    ? new WakeResult(w.MachineId, true, null, "this computer is online already")
-                    : new WakeResult(w.MachineId, false, null, "the stand-in relay knows no other computer to wake"));
-                break;
+            case WakeClient w: await tech.SendAsync(await Wake(w.MachineId)); break;
             case UpdateClientNow u when u.MachineId == _settings.Id:
                 // No update server stands behind the stand-in: the check finds nothing newer.
                 await tech.SendAsync(new UpdateStatusMsg(u.MachineId, new ClientUpdateStatus(MachineFacts.Version, null, "UpToDate",
@@ -210,7 +260,7 @@ sealed partial class Agent
 
     private async Task Request(TechConn tech, RequestSession rq)
     {
-        string? refusal = rq.MachineId != _settings.Id ? "No computer with this id is connected"
+        string? refusal = rq.MachineId != _settings.Id || !_connected ? "No computer with this id is connected"
             : rq.Join ? "Joining a colleague's session is not answered by the stand-in relay"
             : _session is not null ? "This computer is already in a session"
             : DateTimeOffset.UtcNow < _lockedUntil ? "Too many wrong codes: this computer takes no requests for now"
@@ -253,6 +303,29 @@ sealed partial class Agent
         });
     }
 
+    /// <summary>
+    /// This computer is awake already; a listed offline one gets a Wake-on-LAN magic packet (six
+    /// 0xFF bytes, then its MAC sixteen times) over UDP to the wake address, sent by this PC as the
+    /// helper.
+    /// </summary>
+    private async Task<WakeResult> Wake(string id)
+    {
+        if (id == _settings.Id) return new WakeResult(id, true, null, "this computer is online already");
+        if (_settings.OfflineMachines?.FirstOrDefault(m => m.MachineId == id) is not { } target)
+            return new WakeResult(id, false, null, "the stand-in relay knows no computer with this id");
+        try
+        {
+            var mac = PhysicalAddress.Parse(target.Mac).GetAddressBytes();
+            byte[] packet = [.. Enumerable.Repeat((byte)0xFF, 6), .. Enumerable.Repeat(mac, 16).SelectMany(b => b)];
+            var to = IPEndPoint.Parse(_settings.WakeAddress);
+            using var udp = new UdpClient(to.AddressFamily) { EnableBroadcast = true };
+            await udp.SendAsync(packet, to);
+            return new WakeResult(id, true, _settings.Name, $"magic packet for {target.DisplayName} sent to {to} by {_settings.Name}");
+        }
+        catch (Exception ex) when (ex is FormatException or SocketException)
+        { return new WakeResult(id, false, _settings.Name, ex.Message); }
+    }
+
     /// <summary>Sends the agent's first share; the code (or password) must come within the code time.</summary>
     private async Task<DateTimeOffset> AwaitCode(Session s, byte[]? salt)
     {
@@ -284,7 +357,7 @@ sealed partial class Agent
         _help = null;
         History("session.started", s.TechName);
         // The technician account may run Windows Update wherever the PC's policy allows it.
-        await s.Tech.SendAsync(new SessionStarted(s.Id, done.Confirm, s.TechName, _settings.Id, s.Features.WindowsUpdate));
+        await s.Tech.SendAsync(new SessionStarted(s.Id, done.Confirm, s.TechName, _settings.Id, s.Features.WindowsUpdate, _settings.Branding));
         await Opened(s);
         _tray.Emit("Started", new { techName = s.TechName, unattended = s.Unattended, recorded = false, screen = s.Features.Screen, control = s.Features.Control });
     }

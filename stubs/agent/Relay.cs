@@ -1,12 +1,16 @@
 /*
- * Stand-in for the relay server: a WebSocket endpoint at ws://127.0.0.1:<port>/hub/session. Text
- * frames carry JSON control messages, binary frames sealed envelopes. The relay signs technicians
- * in (by token, by a browser code or by passkey) and hands everything about this machine's sessions
- * to the Agent. Its web side serves the browser sign-in page and the console's update manifests.
+ * Stand-in for the relay server: a WebSocket endpoint at ws://127.0.0.1:<port>/hub/session (wss://
+ * with the tls setting, on a self-signed certificate it makes once). Text frames carry JSON control
+ * messages, binary frames sealed envelopes. The relay signs technicians in (by token, by a browser
+ * code or by passkey), hands out the configured brand and its certificate's pins, and hands
+ * everything about this machine's sessions to the Agent. Its web side serves the browser sign-in
+ * page and the console's update manifests.
  */
 using System.Buffers.Text;
+using System.Net;
 using System.Net.WebSockets;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
 using Microsoft.AspNetCore.Builder;
@@ -15,6 +19,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using QuareDor.Console.Protocol;
+using QuareDor.Console.Services;
 
 namespace QuareDor.Agent;
 
@@ -27,13 +32,16 @@ sealed class Relay(AgentSettings settings, Agent agent)
     /// <summary>Session tokens from TechSession, good for AuthTech until they expire.</summary>
     private readonly Dictionary<string, DateTimeOffset> _sessions = [];
     private WebApplication? _app;
+    /// <summary>The certificate served with the tls setting; null without.</summary>
+    private X509Certificate2? _cert;
 
     public async Task StartAsync()
     {
         var b = WebApplication.CreateSlimBuilder();
         // Stdout belongs to the tray protocol.
         b.Logging.ClearProviders();
-        b.WebHost.UseUrls($"http://127.0.0.1:{settings.Port}");
+        _cert = settings.Tls ? Certificate() : null;
+        b.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, settings.Port, l => { if (_cert is { } c) l.UseHttps(c); }));
         _app = b.Build();
         _app.UseWebSockets();
         _app.Map("/hub/session", async (HttpContext ctx) =>
@@ -64,6 +72,24 @@ sealed class Relay(AgentSettings settings, Agent agent)
         await _app.StartAsync();
     }
 
+    /// <summary>The relay's self-signed certificate for 127.0.0.1 and localhost, made once and kept beside the settings.</summary>
+    private static X509Certificate2 Certificate()
+    {
+        var path = AgentSettings.Beside("ca-agent.pfx")!;
+        if (!File.Exists(path))
+        {
+            using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            var request = new CertificateRequest("CN=QuareDor stand-in relay", key, HashAlgorithmName.SHA256);
+            var names = new SubjectAlternativeNameBuilder();
+            names.AddIpAddress(IPAddress.Loopback);
+            names.AddDnsName("localhost");
+            request.CertificateExtensions.Add(names.Build());
+            using var made = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(10));
+            File.WriteAllBytes(path, made.Export(X509ContentType.Pfx));
+        }
+        return X509CertificateLoader.LoadPkcs12FromFile(path, null);
+    }
+
     /// <summary>Gives open sockets a second, then drops them.</summary>
     public Task StopAsync() => _app?.StopAsync(new CancellationTokenSource(1000).Token) ?? Task.CompletedTask;
 
@@ -84,7 +110,7 @@ sealed class Relay(AgentSettings settings, Agent agent)
             case AuthTech a:
                 bool known;
                 lock (_sessions) known = _sessions.TryGetValue(a.Token, out var until) && until > DateTimeOffset.UtcNow;
-                await SignIn(tech, known || Same(a.Token, settings.TechToken), false, "unknown technician token");
+                await SignIn(tech, known || Same(a.Token, settings.TechToken), false, "unknown technician token", a.TrustPins, a.Branding);
                 return;
             case AuthTechCode c:
                 // A code is used up by its first try; the verifier must hash to the browser's challenge.
@@ -92,7 +118,7 @@ sealed class Relay(AgentSettings settings, Agent agent)
                 lock (_codes) known = _codes.Remove(c.Code, out issued);
                 await SignIn(tech, known && issued.Expires > DateTimeOffset.UtcNow
                     && Same(Base64Url.EncodeToString(SHA256.HashData(Encoding.ASCII.GetBytes(c.Verifier))), issued.Challenge),
-                    true, "the browser sign-in code is unknown, used or not this console's");
+                    true, "the browser sign-in code is unknown, used or not this console's", c.TrustPins, c.Branding);
                 return;
             case PasskeyBegin:
                 tech.Passkey = Base64Url.EncodeToString(RandomNumberGenerator.GetBytes(32));
@@ -104,21 +130,27 @@ sealed class Relay(AgentSettings settings, Agent agent)
                 var challenge = tech.Passkey;
                 tech.Passkey = null;
                 await SignIn(tech, challenge is not null && Carries(p.Credential, challenge), true,
-                    "the passkey answer does not carry this relay's challenge");
+                    "the passkey answer does not carry this relay's challenge", p.TrustPins, p.Branding);
                 return;
         }
         if (tech.Name is null) { await tech.SendAsync(new ErrorMsg("Sign in first")); return; }
-        if (m is ListAgents) await tech.SendAsync(new AgentsMsg([await agent.Info()]));
+        if (m is ListAgents)
+            await tech.SendAsync(new AgentsMsg([await agent.Info(),
+                .. (settings.OfflineMachines ?? []).Select(o => new AgentInfo(o.MachineId, o.DisplayName, "", "", false))]));
         else await agent.OnControl(tech, m);
     }
 
-    /// <summary>AuthOk (and, for a browser or passkey sign-in, a session token), or Error and close.</summary>
-    private async Task SignIn(TechConn tech, bool ok, bool newSession, string why)
+    /// <summary>
+    /// AuthOk, the brand and this relay's pins where the sign-in asks for them (and, for a browser
+    /// or passkey sign-in, a session token), or Error and close.
+    /// </summary>
+    private async Task SignIn(TechConn tech, bool ok, bool newSession, string why, bool pins, bool branding)
     {
         // An empty configured token signs no one in.
         if (!ok || settings.TechToken.Length == 0)
         {
-            await tech.SendAsync(new ErrorMsg("Sign-in refused: " + why));
+            // The console puts its own "Sign-in refused: " before the reason.
+            await tech.SendAsync(new ErrorMsg(why));
             await tech.CloseAsync(WebSocketCloseStatus.PolicyViolation);
             return;
         }
@@ -127,6 +159,9 @@ sealed class Relay(AgentSettings settings, Agent agent)
         // There is no licence server behind this stand-in, and it says so.
         await tech.SendAsync(new AuthOk(settings.TechName, new LicenseStatus("None", 0, 0, 0, default, false, false,
             "No licence server: this is the QuareDor stand-in relay, which checks no licence.")));
+        if (branding && settings.Branding is { } brand) await tech.SendAsync(new TechBranding(brand));
+        if (pins && _cert is { } cert)
+            await tech.SendAsync(new TrustPinsMsg([CertTrust.Format(SHA256.HashData(cert.RawData))], [CertTrust.SpkiPin(cert)]));
         if (!newSession) return;
         var token = Base64Url.EncodeToString(RandomNumberGenerator.GetBytes(32));
         var until = DateTimeOffset.UtcNow + SessionLife;

@@ -11,8 +11,10 @@ namespace QuareDor.Agent;
 
 /// <summary>
 /// The relay's port and technician sign-in, this machine's id and name, the folder files are
-/// served from, the tenants with the enrolment codes that join them, and the folder the console's
-/// update manifests are served from. Relative folders are taken beside the settings file.
+/// served from, the tenants with the enrolment codes that join them, the folder the console's
+/// update manifests are served from, whether the relay speaks TLS, the brand it hands out, the
+/// offline computers it lists and where their wake packets go. Relative folders are taken beside
+/// the settings file.
 /// </summary>
 sealed record AgentSettings(
     int Port = 5000,
@@ -23,7 +25,11 @@ sealed record AgentSettings(
     string FilesFolder = "",
     List<TenantInfo>? Tenants = null,
     Dictionary<string, Guid>? EnrollCodes = null,
-    string UpdatesFolder = "")
+    string UpdatesFolder = "",
+    bool Tls = false,
+    BrandInfo? Branding = null,
+    List<OfflineMachine>? OfflineMachines = null,
+    string WakeAddress = "255.255.255.255:9")
 {
     public static string FilePath =>
         Environment.GetEnvironmentVariable("QUAREDOR_AGENT_SETTINGS") is { Length: > 0 } p
@@ -42,5 +48,8 @@ sealed record AgentSettings(
 
     public string Name => DisplayName is { Length: > 0 } n ? n : Environment.MachineName;
 
-    public string HubUrl => $"ws://127.0.0.1:{Port}/hub/session";
+    public string HubUrl => $"{(Tls ? "wss" : "ws")}://127.0.0.1:{Port}/hub/session";
 }
+
+/// <summary>A computer the relay lists as offline, with the network card its wake packet names.</summary>
+sealed record OfflineMachine(string MachineId, string DisplayName, string Mac);

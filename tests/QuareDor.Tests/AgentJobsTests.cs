@@ -188,16 +188,19 @@ public class AgentJobsTests
         Assert.Contains("quick action", (await t.Session.Next<CommandOutput>(o => o.CommandId == Guid.Empty)).Chunk);
     }
 
+    private static ulong Area(ScreenFrame f) => f.Tiles.Aggregate(0ul, (n, x) => n + x.W * x.H);
+
     [Fact]
     public async Task Screen_SendsJpegTilesOfTheTestPicture_PacedByAcksAndQuality()
     {
         var (rig, t, _) = await Session();
         await using var _r = rig;
         var info = await t.Session.Next<ScreenInfo>();
-        Assert.Equal((1280u, 720u, 1u), (info.Width, info.Height, info.MonitorCount));
+        Assert.Equal((1280u, 720u, 0u, 2u), (info.Width, info.Height, info.MonitorIndex, info.MonitorCount));
+        Assert.Equal([new(0, 0, 1280, 720), new(1280, 0, 1280, 720)], info.Monitors!);
         var first = await t.Session.Next<ScreenFrame>();
         Assert.Equal(1ul, first.FrameNo);
-        Assert.Equal(1280ul * 720, first.Tiles.Aggregate(0ul, (n, x) => n + x.W * x.H));
+        Assert.Equal(1280ul * 720, Area(first));
         Assert.All(first.Tiles, x => Assert.Equal(new byte[] { 0xFF, 0xD8, 0xFF }, x.Jpeg[..3]));
         await Task.Delay(300);
         Assert.Single(t.Session.Seen.OfType<ScreenFrame>());
@@ -212,8 +215,17 @@ public class AgentJobsTests
 
         await t.Client.SendSessionAsync(new InputEvent(InputKind.MouseMove, 10, 10));
         await t.Client.SendSessionAsync(new TypeText("typed"));
-        await t.Client.SendSessionAsync(new SelectMonitor(0));
-        Assert.Equal(0u, (await t.Session.Next<ScreenInfo>()).MonitorIndex);
+        // Each choice of screen brings its ScreenInfo and then a whole frame of it.
+        await t.Client.SendSessionAsync(new SelectMonitor(1));
+        await t.Client.SendSessionAsync(new FrameAck(3));
+        var second = await t.Session.Next<ScreenInfo>();
+        Assert.Equal((1280u, 1u), (second.Width, second.MonitorIndex));
+        Assert.Equal(1280ul * 720, Area(await t.Session.Next<ScreenFrame>(f => f.FrameNo == 4)));
+        await t.Client.SendSessionAsync(new SelectMonitor(uint.MaxValue));
+        await t.Client.SendSessionAsync(new FrameAck(4));
+        var all = await t.Session.Next<ScreenInfo>();
+        Assert.Equal((2560u, 720u, uint.MaxValue), (all.Width, all.Height, all.MonitorIndex));
+        Assert.Equal(2560ul * 720, Area(await t.Session.Next<ScreenFrame>(f => f.FrameNo == 5)));
         await t.Client.SendSessionAsync(new CursorShape(CursorKind.Arrow));
         Assert.Equal(CursorKind.Arrow, (await t.Session.Next<CursorShape>()).Shape);
     }

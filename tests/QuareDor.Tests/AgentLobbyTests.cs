@@ -3,6 +3,8 @@
  * RelayClient), passkey sign-in, wake, client update, tenants and enrolment invitations (with the
  * tray's AgentCore answering), and the console's own update (Updater) from the relay's web side.
  */
+using System.Net;
+using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Text.Json;
 using System.Text.RegularExpressions;
@@ -91,10 +93,25 @@ public class AgentLobbyTests
     }
 
     [Fact]
-    public async Task WakeUpdateAndTenants_AreAnsweredForThisMachine()
+    public async Task WakeUpdateAndTenants_AreAnswered_AndAnOfflineComputerGetsItsMagicPacket()
     {
-        await using var rig = await AgentRig.Start();
+        using var listener = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+        await using var rig = await AgentRig.Start(new
+        {
+            offlineMachines = new[] { new { machineId = "987654321", displayName = "Front desk", mac = "00-11-22-AA-BB-CC" } },
+            wakeAddress = listener.Client.LocalEndPoint!.ToString(),
+        });
         var t = await rig.SignIn();
+        await t.Client.SendAsync(new ListAgents());
+        var offline = (await t.Control.Next<AgentsMsg>()).Agents[1];
+        Assert.Equal(("987654321", "Front desk", false), (offline.MachineId, offline.DisplayName, offline.Online));
+        await t.Client.SendAsync(new WakeClient(offline.MachineId));
+        var packet = (await listener.ReceiveAsync().WaitAsync(TimeSpan.FromSeconds(10))).Buffer;
+        Assert.Equal([.. Enumerable.Repeat((byte)0xFF, 6), .. Enumerable.Repeat(new byte[] { 0x00, 0x11, 0x22, 0xAA, 0xBB, 0xCC }, 16).SelectMany(b => b)], packet);
+        var woken = await t.Control.Next<WakeResult>();
+        Assert.Equal(("987654321", true, Environment.MachineName), (woken.MachineId, woken.Ok, woken.Helper));
+        await t.Client.SendAsync(new WakeClient("555555555"));
+        Assert.False((await t.Control.Next<WakeResult>()).Ok);
         await t.Client.SendAsync(new WakeClient(AgentRig.MachineId));
         Assert.True((await t.Control.Next<WakeResult>()).Ok);
         await t.Client.SendAsync(new UpdateClientNow(AgentRig.MachineId));

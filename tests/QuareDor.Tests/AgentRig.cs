@@ -1,8 +1,8 @@
 /*
  * Runs the stand-in agent and relay the way the programs do: the tray's AgentCore starts
  * core/ca-agent.exe --ipc from the test output, and the console's RelayClient connects to
- * ws://127.0.0.1:<port>/hub/session. Each rig has its own settings file and a free port; every
- * wait is bounded.
+ * ws://127.0.0.1:<port>/hub/session (wss:// with the tls setting). Each rig has its own settings
+ * file and a free port; every wait is bounded.
  */
 using System.Collections.Concurrent;
 using System.Net;
@@ -42,13 +42,14 @@ sealed class Inbox<T> where T : class
 /// <summary>One console: the RelayClient with its control and session messages.</summary>
 sealed class Tech
 {
-    public RelayClient Client { get; } = new();
+    public RelayClient Client { get; }
     public Inbox<ControlMsg> Control { get; } = new();
     public Inbox<SessionMsg> Session { get; } = new();
     public TaskCompletionSource<string?> Closed { get; } = new(TaskCreationOptions.RunContinuationsAsynchronously);
 
-    public Tech()
+    public Tech(CertTrust? trust = null)
     {
+        Client = new(trust);
         Client.Control += Control.Add;
         Client.Session += Session.Add;
         Client.Closed += m => Closed.TrySetResult(m);
@@ -68,37 +69,43 @@ sealed class AgentRig : IAsyncDisposable
     public int Port { get; }
     public AgentCore Core { get; } = new();
     public Inbox<JsonObject> Tray { get; } = new();
-    public Uri Hub => new($"ws://127.0.0.1:{Port}/hub/session");
+    public bool Tls { get; }
+    public Uri Hub => new($"{(Tls ? "wss" : "ws")}://127.0.0.1:{Port}/hub/session");
 
-    private AgentRig()
+    /// <summary>The settings every rig has, with the test's own on top.</summary>
+    private AgentRig(object? extra)
     {
         var free = new TcpListener(IPAddress.Loopback, 0);
         free.Start();
         Port = ((IPEndPoint)free.LocalEndpoint).Port;
         free.Stop();
         var tenant = Guid.NewGuid();
-        File.WriteAllText(Path.Combine(Dir, "ca-agent.json"), JsonSerializer.Serialize(new
+        var settings = JsonSerializer.SerializeToNode(new
         {
             port = Port, techToken = Token, techName = "Ann", machineId = MachineId, filesFolder = "files", updatesFolder = "updates",
             tenants = new[] { new { id = tenant, name = "Example IT" } },
             enrollCodes = new Dictionary<string, Guid> { [EnrollCode] = tenant },
-        }));
+        })!.AsObject();
+        foreach (var (k, v) in JsonSerializer.SerializeToNode(extra ?? new { }, Json.Options)!.AsObject().ToList())
+            settings[k] = v?.DeepClone();
+        Tls = settings["tls"]?.GetValue<bool>() ?? false;
+        File.WriteAllText(Path.Combine(Dir, "ca-agent.json"), settings.ToJsonString());
         Core.Event += Tray.Add;
         Directory.CreateDirectory(Files);
         Directory.CreateDirectory(Updates);
     }
 
-    /// <summary>Starts the agent and waits until it has registered with the tray.</summary>
-    public static async Task<AgentRig> Start()
+    /// <summary>Starts the agent and waits until it has told the tray the ready event (registered, by default).</summary>
+    public static async Task<AgentRig> Start(object? extra = null, string ready = "Registered")
     {
-        var rig = new AgentRig();
+        var rig = new AgentRig(extra);
         // The child copies the environment when it starts, so the variable names this rig's file only.
         lock (StartLock)
         {
             Environment.SetEnvironmentVariable("QUAREDOR_AGENT_SETTINGS", Path.Combine(rig.Dir, "ca-agent.json"));
             rig.Core.Start();
         }
-        await rig.Event("Registered");
+        await rig.Event(ready);
         return rig;
     }
 
@@ -111,9 +118,9 @@ sealed class AgentRig : IAsyncDisposable
     public Task<Tech> Connect(string token = Token) => Open(c => c.ConnectAsync(Hub, token));
 
     /// <summary>A console connected in its own way, closed with the rig.</summary>
-    public async Task<Tech> Open(Func<RelayClient, Task> connect)
+    public async Task<Tech> Open(Func<RelayClient, Task> connect, CertTrust? trust = null)
     {
-        var t = new Tech();
+        var t = new Tech(trust);
         _techs.Add(t);
         await connect(t.Client);
         return t;

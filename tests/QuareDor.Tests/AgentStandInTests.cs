@@ -21,7 +21,8 @@ public class AgentStandInTests
     {
         await using var rig = await AgentRig.Start();
         var wrong = await rig.Connect("not-the-token");
-        Assert.StartsWith("Sign-in refused", (await wrong.Control.Next<ErrorMsg>()).Message);
+        // The reason alone: the console puts "Sign-in refused: " before it.
+        Assert.Equal("unknown technician token", (await wrong.Control.Next<ErrorMsg>()).Message);
         await wrong.Closed.Task.WaitAsync(TimeSpan.FromSeconds(10));
 
         var t = await rig.Connect();
@@ -166,6 +167,15 @@ public class AgentStandInTests
         await rig.Core.Status();
         await rig.Event("Hello");
         Assert.Contains("Quick fix", File.ReadAllText(Path.Combine(rig.Dir, "feedback.log")));
+    }
+
+    [Fact]
+    public async Task SessionWithoutControl_StartsViewOnly()
+    {
+        await using var rig = await AgentRig.Start();
+        var t = await rig.SignIn();
+        await rig.Attended(t, new Features(Control: false));
+        Assert.True((await t.Session.Next<ControlMode>()).ViewOnly);
     }
 
     [Fact]
