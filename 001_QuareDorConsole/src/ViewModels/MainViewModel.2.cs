@@ -210,7 +210,7 @@ public partial class MainViewModel : ObservableObject
         Settings.SaveLearnedPins(CertTrust.MergeLearned(Settings.LoadLearnedPins(), mhash, TrustedCerts, DateTimeOffset.UtcNow));
     }
     [RelayCommand] private void AcceptLinkServer() { if (LinkServerToConfirm is { } s) { ServerUrl = s; ApplyLinkPins(); } LinkServerToConfirm = null; }
-    [RelayCommand] private void RejectLinkServer() { LinkServerToConfirm = null; _linkPins = []; }
+    [RelayCommand] private void RejectLinkServer() { LinkServerToConfirm = null; _linkPins = []; _pendingLink = null; }
 
     [RelayCommand]
     private void TrustCertificate()
