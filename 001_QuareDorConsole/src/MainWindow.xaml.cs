@@ -104,7 +104,7 @@ public sealed partial class MainWindow : Window
         // when the user returns.
         Vm.HelpRequestArrived += _ => { if (!_windowActive) TaskbarFlash.Start(this); };
         Vm.UninstallPasswordPrompt = AskAdminPasswordAsync;
-        Vm.ElevatedPasswordPrompt = AskElevatedPasswordAsync;
+        Vm.ElevatedPasswordPrompt = AskUnattendedPasswordAsync;
         Vm.RdpTargetPrompt = AskRemoteDesktopTargetAsync;
 
         // Remote→local clipboard: text goes to the WinRT clipboard, a picture as a bitmap.
