@@ -96,6 +96,7 @@ public sealed partial class MainWindow : Window
         // the normal layout is used.
         var manage = Vm.ManageMode && Vm.Phase == Phase.Session;
         // Keeps the first title seen so the normal title can be restored after a manage session.
+        // ApplyConsoleBrand replaces it whenever the brand sets the title, so it follows the brand.
         _normalTitle ??= Title;
 
         ScreenArea.Visibility = manage ? Visibility.Collapsed : Visibility.Visible;

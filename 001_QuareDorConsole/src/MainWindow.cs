@@ -66,6 +66,7 @@ public sealed partial class MainWindow : Window
             var name = string.IsNullOrWhiteSpace(b.ProductName) ? unbranded.ProductName : b.ProductName;
             TitleProduct.Text = name;
             Title = $"{name} Console";
+            _normalTitle = Title;                   // what ApplyManageLayout restores outside manage mode
             LoginTitle.Text = $"{name} Console";
             // Example: CompanyName "Acme" gives "Remote support by Acme".
             LoginSubtitle.Text = string.IsNullOrWhiteSpace(b.CompanyName) ? "Remote support with the user's consent" : $"Remote support by {b.CompanyName}";
