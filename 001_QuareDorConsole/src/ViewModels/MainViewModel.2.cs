@@ -489,6 +489,7 @@ public partial class MainViewModel : ObservableObject
         if (Phase == Phase.Session) ConnectionText = "";
         ResetConnectMode();
         SessionAgent = null;
+        RemoteViewOnly = SecureDesktop = false;   // their banners show in every phase
         PendingUnattended = false;
         _requestSent = false;
         var wasSignedIn = _signedIn;

@@ -226,6 +226,7 @@ public partial class MainViewModel : ObservableObject
             case SessionEnded ended:
                 SessionBrand = null;
                 RemoteCursor = CursorKind.Arrow;
+                RemoteViewOnly = SecureDesktop = false;   // their banners show in every phase
                 // This must run before Phase changes, because RecordRecent returns early unless
                 // Phase is still Session.
                 RecordRecent();
