@@ -210,7 +210,7 @@ public partial class MainViewModel : ObservableObject
         Settings.SaveLearnedPins(CertTrust.MergeLearned(Settings.LoadLearnedPins(), mhash, TrustedCerts, DateTimeOffset.UtcNow));
     }
     [RelayCommand] private void AcceptLinkServer() { if (LinkServerToConfirm is { } s) { ServerUrl = s; ApplyLinkPins(); } LinkServerToConfirm = null; }
-    [RelayCommand] private void RejectLinkServer() { LinkServerToConfirm = null; _linkPins = []; }
+    [RelayCommand] private void RejectLinkServer() { LinkServerToConfirm = null; _linkPins = []; _pendingLink = null; }
 
     [RelayCommand]
     private void TrustCertificate()
@@ -489,6 +489,7 @@ public partial class MainViewModel : ObservableObject
         if (Phase == Phase.Session) ConnectionText = "";
         ResetConnectMode();
         SessionAgent = null;
+        RemoteViewOnly = SecureDesktop = false;   // their banners show in every phase
         PendingUnattended = false;
         _requestSent = false;
         var wasSignedIn = _signedIn;
