@@ -931,8 +931,10 @@ public sealed partial class MainWindow : Window
 
         // A key is forwarded once no matter how many times the local window repeats
         // the press; remote auto-repeat is the remote keyboard's own business.
-        _keysDown.Add((ushort)e.Key);
-        _ = Vm.SendInputAsync(new InputEvent(InputKind.Key, 0, 0, 0, 0, (ushort)e.Key, false));
+        if (_keysDown.Add((ushort)e.Key))
+        {
+            _ = Vm.SendInputAsync(new InputEvent(InputKind.Key, 0, 0, 0, 0, (ushort)e.Key, false));
+        }
         e.Handled = true;
     }
 

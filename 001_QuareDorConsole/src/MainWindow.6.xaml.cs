@@ -180,11 +180,11 @@ public sealed partial class MainWindow
         var stream = await data.GetBitmapAsync();
 
         // Decode to a SoftwareBitmap, then re-encode it as a fresh PNG.
-        var source = await stream.OpenReadAsync();
+        using var source = await stream.OpenReadAsync();
         var decoder = await BitmapDecoder.CreateAsync(source);
-        var bitmap = await decoder.GetSoftwareBitmapAsync(BitmapPixelFormat.Bgra8, BitmapAlphaMode.Premultiplied);
+        using var bitmap = await decoder.GetSoftwareBitmapAsync(BitmapPixelFormat.Bgra8, BitmapAlphaMode.Premultiplied);
 
-        var pngStream = new InMemoryRandomAccessStream();
+        using var pngStream = new InMemoryRandomAccessStream();
         var encoder = await BitmapEncoder.CreateAsync(BitmapEncoder.PngEncoderId, pngStream);
         encoder.SetSoftwareBitmap(bitmap);
         // Flushing writes the encoded PNG into pngStream, and its Size is read only after that.

@@ -54,6 +54,9 @@ public class AgentLobbyTests
         var login = await Opener.Opened(u => u.Contains($":{rig.Port}/admin/console-login?"));
         using var browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(15) };
         var callback = (await browser.GetAsync(login)).Headers.Location!.ToString();
+        // A connection that sends nothing, as a browser's preconnect, must not hold up the callback.
+        using var silent = new TcpClient();
+        await silent.ConnectAsync(IPAddress.Loopback, new Uri(callback).Port);
         Assert.Contains("Waiting", await browser.GetStringAsync(Regex.Replace(callback, "state=[^&]*", "state=another")));
         Assert.Contains("Signed in", await browser.GetStringAsync(callback));
         var result = await signIn.WaitAsync(TimeSpan.FromSeconds(15));

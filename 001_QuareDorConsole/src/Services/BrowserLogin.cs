@@ -52,7 +52,14 @@ public static partial class BrowserLogin
                 using TcpClient tcp = await listener.AcceptTcpClientAsync(timeout.Token);
                 NetworkStream stream = tcp.GetStream();
                 stream.ReadTimeout = 5000;
-                string? request = await ReadLineAsync(stream, timeout.Token);
+                // ReadTimeout binds only synchronous reads, so the read gets its own limit: a
+                // connection that sends nothing (a browser's preconnect) is dropped after five
+                // seconds instead of holding up the callback behind it.
+                using CancellationTokenSource readLimit = CancellationTokenSource.CreateLinkedTokenSource(timeout.Token);
+                readLimit.CancelAfter(stream.ReadTimeout);
+                string? request = null;
+                try { request = await ReadLineAsync(stream, readLimit.Token); }
+                catch (OperationCanceledException) when (!timeout.IsCancellationRequested) { continue; }
                 // A missing or non-matching request line leaves code and state null, so ok ends up
                 // false.
                 Match m = request == null ? null! : RequestLine().Match(request);

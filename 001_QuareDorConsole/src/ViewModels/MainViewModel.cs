@@ -234,7 +234,8 @@ public partial class MainViewModel : ObservableObject
         // Invalid file name characters are removed, so "a:b?.txt" becomes "ab.txt". A name with
         // nothing left falls back to "download".
         var safe = string.Concat(e.Name.Split(Path.GetInvalidFileNameChars()));
-        var target = Path.Combine(dir, safe.Length == 0 ? "download" : safe);
+        if (safe.Length == 0) safe = "download";
+        var target = Path.Combine(dir, safe);
         // Existing files are never overwritten: if "report.pdf" exists, this tries "report
         // (1).pdf", then "report (2).pdf", and so on.
         for (int n = 1; File.Exists(target); n++)
