@@ -3,8 +3,8 @@
  * technician's connection, and a one-time attach code. Ask and ShowCode fill in the panels and
  * start a shared timer. Each Tick either counts the 60-second prompt down to an automatic denial
  * or shows how long the code has left. Whether _codeExpires is set picks the mode, both for Tick
- * and for what closing does. The buttons end in calls on _app.Core, using the session id that Ask
- * stored.
+ * and for what closing does, where an accepted prompt counts as a code. The buttons end in calls
+ * on _app.Core, using the session id that Ask stored.
  */
 using QuareDor.Client.Services;
 using Microsoft.UI.Xaml;
@@ -42,8 +42,9 @@ public sealed partial class ConsentWindow : Window
             // Cancelling the close keeps the window alive so it can be shown again; the handlers
             // below only hide it.
             e.Cancel = true;
-            // Closing the window withdraws a pending request and drops a code.
-            if (_codeExpires is { })
+            // Closing the window withdraws a pending request; once it is accepted (Accept_Click
+            // stops the countdown) or shows a code, closing drops the session instead.
+            if (_codeExpires is { } || !_timer.IsEnabled)
             {
                 Cancel_Click(this, new RoutedEventArgs());
             }
