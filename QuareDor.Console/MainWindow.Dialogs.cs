@@ -177,10 +177,10 @@ public sealed partial class MainWindow
     /// </summary>
     private async System.Threading.Tasks.Task<byte[]?> ReadClipboardBitmapPngAsync(DataPackageView data)
     {
-        var stream = await data.GetBitmapAsync();
+        var reference = await data.GetBitmapAsync();
 
         // Decode to a SoftwareBitmap, then re-encode it as a fresh PNG.
-        using var source = await stream.OpenReadAsync();
+        using var source = await reference.OpenReadAsync();
         var decoder = await BitmapDecoder.CreateAsync(source);
         using var bitmap = await decoder.GetSoftwareBitmapAsync(BitmapPixelFormat.Bgra8, BitmapAlphaMode.Premultiplied);
 

@@ -127,9 +127,9 @@ public sealed partial class MainWindow : Window
             SideColumn.Width = new GridLength(1, GridUnitType.Star);
             // Chat is of little use without a screen, so when nothing or Chat is selected the
             // Files tab is picked; a tab the user already chose is kept.
-            if (SideTabs.SelectedItem == null || ((FrameworkElement)SideTabs.SelectedItem).Tag as string == "Chat")
+            if (SideTabs.SelectedItem == null || SideTabs.SelectedItem.Tag as string == "Chat")
             {
-                SideTabs.SelectedItem = SideTabs.Items.First(i => ((FrameworkElement)i).Tag as string == "Files");
+                SideTabs.SelectedItem = SideTabs.Items.First(i => i.Tag as string == "Files");
             }
         }
         else

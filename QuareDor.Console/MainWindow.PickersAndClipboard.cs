@@ -181,7 +181,6 @@ public sealed partial class MainWindow
         PlaceholderText = "e.g. printer on 2nd floor, user prefers phone calls"
       };
       StackPanel panel = new StackPanel { Spacing = 8 };
-      Microsoft.UI.Xaml.Controls.UIElementCollection children = panel.Children;
       TextBlock item = new TextBlock
       {
         Text = "Stored only on this PC for your Windows account. Do not put passwords here.",
@@ -189,7 +188,7 @@ public sealed partial class MainWindow
       };
       // The hint text is dimmed so it reads as secondary to the note box.
       item.Opacity = 0.75;
-      children.Add(item);
+      panel.Children.Add(item);
       panel.Children.Add(box);
       Microsoft.UI.Xaml.Controls.ContentDialog dlg = new Microsoft.UI.Xaml.Controls.ContentDialog
       {
@@ -224,7 +223,7 @@ public sealed partial class MainWindow
         string text = await view.GetTextAsync();
         // Clipboard text longer than the cap is cut off; for example, 6000 characters send only
         // the first 4000, and the status reports 4000.
-        const int cap = 4000;
+        const int cap = ViewModels.MainViewModel.NotesMax;
         if (text.Length > cap) text = text.Substring(0, cap);
         await this.Vm.TypeTextAsync(text);
         this.Vm.Status = $"Typed {text.Length} character(s) from your clipboard.";

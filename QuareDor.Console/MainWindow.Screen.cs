@@ -48,7 +48,7 @@ public sealed partial class MainWindow : Window
 
         // A selection with no string Tag falls back to "Chat", so exactly one panel is always
         // visible; for example, a null SelectedItem shows the chat panel.
-        var tag = (sender.SelectedItem as FrameworkElement)?.Tag as string ?? "Chat";
+        var tag = sender.SelectedItem?.Tag as string ?? "Chat";
         ChatTab.Visibility = tag == "Chat" ? Visibility.Visible : Visibility.Collapsed;
         CommandsTab.Visibility = tag == "Commands" ? Visibility.Visible : Visibility.Collapsed;
         UpdatesTab.Visibility = tag == "Updates" ? Visibility.Visible : Visibility.Collapsed;
@@ -659,8 +659,7 @@ public sealed partial class MainWindow : Window
 
             // Invalidate makes the bitmap redraw with the new pixel data.
             bmp.Invalidate();
-            var last_ = frames[frames.Count - 1];
-            if (last_.Stats is { } stats)
+            if (frames[frames.Count - 1].Stats is { } stats)
             {
                 // The elapsed time goes with the stats so the view model can report render cost
                 // next to the stream figures.

@@ -137,8 +137,8 @@ public sealed partial class MainWindow : Window
         };
 
         // Starting a file-manager session just switches to its tab; the tab does the loading.
-        Vm.FilesSessionStarted += () => SideTabs.SelectedItem = SideTabs.Items.First(i => ((FrameworkElement)i).Tag as string == "Files");
-        Vm.UpdatesSessionStarted += () => SideTabs.SelectedItem = SideTabs.Items.First(i => ((FrameworkElement)i).Tag as string == "Updates");
+        Vm.FilesSessionStarted += () => SideTabs.SelectedItem = SideTabs.Items.First(i => i.Tag as string == "Files");
+        Vm.UpdatesSessionStarted += () => SideTabs.SelectedItem = SideTabs.Items.First(i => i.Tag as string == "Updates");
         Vm.ManageModeChanged += _ => ApplyManageLayout();
         Vm.ScreenMessage += OnScreen;
         Vm.ChatReceived += () =>

@@ -91,13 +91,12 @@ public static class ElevatedAuth
         // The limit of 4 leaves any extra backslashes inside parts[3], where the separator check
         // rejects them: "ARP\Machine\X64\a\b" gives parts[3] "a\b" and fails.
         var parts = key.Split('\\', 4);
-        var shaped = parts.Length == 4
+        return parts.Length == 4
             && parts[0].Equals("ARP", StringComparison.OrdinalIgnoreCase)
             && parts[1].Equals("Machine", StringComparison.OrdinalIgnoreCase)
             && parts[2].ToUpperInvariant() is "X64" or "X86" or "ARM64"
             && parts[3].Length is > 0 and <= 255
             && parts[3] is not "." and not ".."
             && !parts[3].Any(c => c is '/' or '\\' || char.IsControl(c));
-        return shaped;
     }
 }

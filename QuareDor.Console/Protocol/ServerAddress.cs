@@ -60,7 +60,7 @@ public static class ServerAddress
         if (hostPortOnly.EndsWith(':')) return null;
 
         // Only the host part is character-checked; a supplied path is kept exactly as typed.
-        var path_ = path is "" or "/" ? "/hub/session" : path;
-        return $"{scheme}://{hostPortOnly}{path_}";
+        var pathOrDefault = path is "" or "/" ? "/hub/session" : path;
+        return $"{scheme}://{hostPortOnly}{pathOrDefault}";
     }
 }

@@ -54,9 +54,8 @@ public static class Spake2
         buf.AddRange(Sid(sessionId));
         buf.AddRange(Len8(secret.Length));
         buf.AddRange(secret);
-        var buffer = buf.ToArray();
         // The 64-byte digest is read as unsigned and reduced modulo the group order.
-        return new BigInteger(1, SHA512.HashData(buffer)).Mod(P256.N);
+        return new BigInteger(1, SHA512.HashData(buf.ToArray())).Mod(P256.N);
     }
 
     /// <summary>Uniform, nonzero secret for one exchange (OS CSPRNG).</summary>
@@ -203,13 +202,13 @@ public sealed class TechExchange
         // always comes first in the transcript.
         Share = Spake2.Encode(Spake2.SharePoint(x, w, Spake2.M));
         var k = Spake2.SharedPoint(x, w, y, Spake2.N);
-        var letters = Spake2.KeySchedule(
+        var keys = Spake2.KeySchedule(
             Spake2.IdTech, Spake2.IdAgent, Share, agentShare, Spake2.Encode(k),
             w, Spake2.Aad(sessionId));
         // Confirm is sent to the agent. _agentConfirm is the value the agent must send back.
-        Confirm = Spake2.Mac(letters.KcA, letters.TT);
-        _agentConfirm = Spake2.Mac(letters.KcB, letters.TT);
-        _ke = letters.Ke;
+        Confirm = Spake2.Mac(keys.KcA, keys.TT);
+        _agentConfirm = Spake2.Mac(keys.KcB, keys.TT);
+        _ke = keys.Ke;
         _sessionId = sessionId;
     }
 

@@ -19,7 +19,6 @@ using Microsoft.UI.Xaml.Media.Imaging;
 using Windows.Graphics.Imaging;
 using Windows.Storage.Streams;
 using Windows.UI;
-using WrtConsole = System.Console;
 
 namespace QuareDor.Console.Services;
 

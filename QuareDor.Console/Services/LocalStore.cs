@@ -68,7 +68,7 @@ public sealed partial class LocalStore
                 s.Favourites ??= []; s.Notes ??= []; s.Recent ??= []; s.Scripts ??= [];
                 // Entries for which Normalized yields null are dropped by OfType, and at most 200
                 // scripts are kept.
-                s.Scripts = s.Scripts.Select(x => x.Normalized()).OfType<ScriptItem>().Take(200).ToList();
+                s.Scripts = s.Scripts.Select(x => x.Normalized()).OfType<ScriptItem>().Take(ScriptItem.LibraryMax).ToList();
                 foreach (var r in s.Recent) r.Notes ??= "";
                 return s;
             }
@@ -116,7 +116,7 @@ public sealed partial class LocalStore
             // its position.
             var i = Scripts.FindIndex(e => string.Equals(e.Name, s.Name, StringComparison.OrdinalIgnoreCase));
             if (i >= 0) Scripts[i] = s;
-            else if (Scripts.Count < 200)
+            else if (Scripts.Count < ScriptItem.LibraryMax)
                 Scripts.Add(s);
             else continue;
             // Only replaced or added scripts are counted; new ones beyond the 200 cap are skipped,

@@ -96,7 +96,7 @@ public sealed class RemoteSound : IDisposable
     {
         // Example: 0x00 gives u = 0xFF, sign set, exponent 7, mantissa 15, so ((120 + 132) << 7) -
         // 132 = 32124, returned as -32124. The byte 0xFF gives 0.
-        var u = (int)~b & 0xFF;
+        var u = ~b & 0xFF;
         var sign = u & 0x80;
         var expPart = (u >> 4) & 0x07;
         var mant = u & 0x0F;

@@ -203,11 +203,11 @@ public partial class MainViewModel : ObservableObject
     {
         // The pins are materialized so they are counted and enumerated only once; an empty set
         // leaves the stored pins untouched.
-        var mhash = pins.ToList();
-        if (mhash.Count == 0) return;
+        var received = pins.ToList();
+        if (received.Count == 0) return;
         // New pins are merged into the stored learned set with the current trusted list and a UTC
         // timestamp.
-        Settings.SaveLearnedPins(CertTrust.MergeLearned(Settings.LoadLearnedPins(), mhash, TrustedCerts, DateTimeOffset.UtcNow));
+        Settings.SaveLearnedPins(CertTrust.MergeLearned(Settings.LoadLearnedPins(), received, TrustedCerts, DateTimeOffset.UtcNow));
     }
     [RelayCommand] private void AcceptLinkServer() { if (LinkServerToConfirm is { } s) { ServerUrl = s; ApplyLinkPins(); } LinkServerToConfirm = null; }
     [RelayCommand] private void RejectLinkServer() { LinkServerToConfirm = null; _linkPins = []; _pendingLink = null; }

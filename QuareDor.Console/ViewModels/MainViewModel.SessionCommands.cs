@@ -116,7 +116,7 @@ public partial class MainViewModel : ObservableObject
         {
             return;
         }
-        if (!Unattended || UnattendedPassword.Length < 12)
+        if (!Unattended || UnattendedPassword.Length < UnattendedProof.MinLength)
         {
             Status = "Manage (no screen) needs an unattended session: turn on Unattended and enter the PC's unattended password (min. 12 characters).";
             return;
@@ -154,7 +154,7 @@ public partial class MainViewModel : ObservableObject
         }
         // Same gate as manage mode. This mode also sets _updatesPending and leaves software off,
         // while commands and Windows Update stay on.
-        if (!Unattended || UnattendedPassword.Length < 12)
+        if (!Unattended || UnattendedPassword.Length < UnattendedProof.MinLength)
         {
             Status = "Manage (no screen) needs an unattended session: turn on Unattended and enter the PC's unattended password (min. 12 characters).";
             return;
@@ -215,7 +215,7 @@ public partial class MainViewModel : ObservableObject
         {
             return Task.CompletedTask;
         }
-        if (Unattended && UnattendedPassword.Length < 12)
+        if (Unattended && UnattendedPassword.Length < UnattendedProof.MinLength)
         {
             Status = "Enter the PC's unattended password (min. 12 characters).";
             return Task.CompletedTask;
@@ -277,7 +277,7 @@ public partial class MainViewModel : ObservableObject
     {
         // Needs a salt already held in _unattendedSalt; a password shorter than 12 characters is
         // ignored without a status message.
-        if (_unattendedSalt == null || UnattendedPassword.Length < 12)
+        if (_unattendedSalt == null || UnattendedPassword.Length < UnattendedProof.MinLength)
         {
             return Task.CompletedTask;
         }
@@ -396,7 +396,7 @@ public partial class MainViewModel : ObservableObject
             {
                 return;
             }
-            if (pw.Length < 12)
+            if (pw.Length < ElevatedAuth.MinPasswordLength)
             {
                 Status = "The unattended password has at least 12 characters.";
                 return;
@@ -433,7 +433,7 @@ public partial class MainViewModel : ObservableObject
         // sent.
         var tag = await Task.Run(() =>
             ElevatedAuth.Tag(ElevatedAuth.DeriveKey(pw, c.Salt, c.Iterations), c.Challenge, sid, p.Kind, p.Body));
-        await _client.SendSessionAsync(new RunElevated(p.PendingId, p.Kind, p.Body, c.Challenge, tag, 600));
+        await _client.SendSessionAsync(new RunElevated(p.PendingId, p.Kind, p.Body, c.Challenge, tag, ElevatedAuth.DefaultTimeoutSeconds));
     }
 
     /// <summary>Arms the recurring 5-second keepalive.</summary>

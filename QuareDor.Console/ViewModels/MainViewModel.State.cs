@@ -57,7 +57,7 @@ public partial class MainViewModel : ObservableObject
     [ObservableProperty] private string elevatedText = "";
 
     // Pending elevation requests.
-    private readonly Dictionary<Guid, (Guid Session, ElevatedKind Kind, string Data)> _elevatedPending = new();
+    private readonly Dictionary<Guid, (Guid PendingId, ElevatedKind Kind, string Body)> _elevatedPending = new();
     // Unattended access password.
     [ObservableProperty] private string unattendedPassword = "";
     // Session preflight: the features the viewer needs on the agent.

@@ -119,8 +119,8 @@ public partial class MainViewModel : ObservableObject
     private int _reconnectAttempt;
     private CancellationTokenSource? _reconnectWait;
     private DispatcherQueueTimer? _pingTimer;    private bool _filesOnlyPending;
-    private (bool Cmd, bool Gui, bool Files, bool Elev,
-             bool Priv, bool Snd, bool Perms)? _savedFeatures;
+    private (bool Control, bool Commands, bool Software, bool Rdp,
+             bool WindowsUpdate, bool Chat, bool Files)? _savedFeatures;
 
     /// <summary>
     /// Uses a backslash when the path already holds one or starts with a drive letter ("C:" gives

@@ -19,7 +19,7 @@ internal static class Settings
     /// The per-user address file is read before the server.txt beside the executable, and it is the
     /// only file SaveServerUrl writes, so a saved address overrides the shipped one.
     /// </summary>
-    private static readonly string FilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Core", "Assist", "console-server.txt");
+    private static readonly string ServerPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Core", "Assist", "console-server.txt");
 
     // Certificate pins for the WSS connection.
     private static readonly string TrustPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Core", "Assist", "console-trusted-certs.txt");
@@ -73,7 +73,7 @@ internal static class Settings
         string beside = Path.Combine(AppContext.BaseDirectory, "server.txt");
         // If console-server.txt holds only whitespace, Trim leaves it empty, so the loop moves on
         // to server.txt, and then to the default address if that file is empty too.
-        foreach (string path in new[] { FilePath, beside })
+        foreach (string path in new[] { ServerPath, beside })
         {
             try
             {
@@ -134,8 +134,8 @@ internal static class Settings
     {
         try
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(FilePath)!);
-            File.WriteAllText(FilePath, url);
+            Directory.CreateDirectory(Path.GetDirectoryName(ServerPath)!);
+            File.WriteAllText(ServerPath, url);
         }
         catch (UnauthorizedAccessException) { }
         catch (IOException) { }
