@@ -160,7 +160,7 @@ public partial class App : Application
         catch (Exception ex) { CrashLog.Write(ex, "start: tray"); }
         try
         {
-            // Show our branding from the first moment (company buildout).
+            // Show our branding from the first moment.
             if (Brand.Override != null) ApplyBrand(Brand.Resolve(null));
         }
         catch (Exception ex) { CrashLog.Write(ex, "start: branding"); }
@@ -513,7 +513,7 @@ public partial class App : Application
                 UpdateTray();
                 break;
 
-            case "Branding":   // the cloud resolved the site's company (company buildout)
+            case "Branding":   // the cloud resolved the site's company
                 ApplyBrand(Brand.Resolve(e["branding"]));
                 break;
 

@@ -20,11 +20,12 @@ public static class WindowHelper
     /// <summary>
     /// A window with one job: its content area sized in DPI-independent pixels, no minimise or
     /// maximise button. topmost keeps it above other windows; withPin pins it in place as a popup,
-    /// bordered with no caption bar (the tray flyout); resizable lets the user resize it; enterable
-    /// keeps it in the taskbar and Alt+Tab so the user can come back to it. It gets the brand icon.
+    /// bordered with no caption bar (the tray flyout); resizable lets the user resize it;
+    /// showInSwitchers keeps it in the taskbar and Alt+Tab so the user can come back to it. It gets
+    /// the brand icon.
     /// </summary>
     public static void MakeTool(Window w, int width, int height, bool topmost = false, bool withPin = false,
-        bool resizable = false, bool enterable = false)
+        bool resizable = false, bool showInSwitchers = false)
     {
         var p = OverlappedPresenter.Create();
         p.IsAlwaysOnTop = topmost;
@@ -33,7 +34,7 @@ public static class WindowHelper
         p.IsMinimizable = false;
         if (withPin) p.SetBorderAndTitleBar(true, false);
         w.AppWindow.SetPresenter(p);
-        w.AppWindow.IsShownInSwitchers = enterable;
+        w.AppWindow.IsShownInSwitchers = showInSwitchers;
         w.AppWindow.ResizeClient(new SizeInt32(Scale(w, width), Scale(w, height)));
         Track(w);
     }

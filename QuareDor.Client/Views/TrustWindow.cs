@@ -85,7 +85,7 @@ public sealed class TrustWindow : Window
         };
         Content = new ScrollViewer { Content = stack };
 
-        WindowHelper.MakeTool(this, 560, 500, enterable: true);
+        WindowHelper.MakeTool(this, 560, 500, showInSwitchers: true);
 
         // Closing means "not now": nothing is promoted to trusted.
         AppWindow.Closing += (_, e) => { e.Cancel = true; Dismiss(); };
